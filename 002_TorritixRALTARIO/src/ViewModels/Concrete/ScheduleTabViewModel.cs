@@ -1,0 +1,11 @@
+using Torritix.RALTARIO.ViewModels.Base;
+
+namespace Torritix.RALTARIO.ViewModels.Concrete
+{
+    /// <summary>
+    /// All behaviour comes from ScheduleTabViewModelBase.
+    /// </summary>
+    public sealed class ScheduleTabViewModel : ScheduleTabViewModelBase
+    {
+    }
+}
