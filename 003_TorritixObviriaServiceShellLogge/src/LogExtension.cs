@@ -7,26 +7,26 @@ namespace Torritix.Obviria.ServiceShell.Logger
     public static class LogExtension
     {
         /// <summary>
-        /// memberName is filled in by the compiler with the caller's member name and becomes part
+        /// caller is filled in by the compiler with the caller's member name and becomes part
         /// of the XML source element.
         /// </summary>
         public static void ActivityNormal(this ILog log, string applicationName, object message, LogPropertyDictionary data = null,
-                                          [CallerMemberName] string memberName = null)
+                                          [CallerMemberName] string caller = null)
         {
-            Activity(log, applicationName, CustomLevel.Normal, message, null, memberName, data);
+            Activity(log, applicationName, CustomLevel.Normal, message, null, caller, data);
         }
 
         public static void ActivityDiagnostic(this ILog log, string applicationName, object message, LogPropertyDictionary data = null,
-                                              [CallerMemberName] string memberName = null)
+                                              [CallerMemberName] string caller = null)
         {
-            Activity(log, applicationName, CustomLevel.Diagnostic, message, null, memberName, data);
+            Activity(log, applicationName, CustomLevel.Diagnostic, message, null, caller, data);
         }
 
         [Obsolete("Use logging to Service.log instead")]
         public static void ActivityDebug(this ILog log, string applicationName, object message, LogPropertyDictionary data = null,
-                                         [CallerMemberName] string memberName = null)
+                                         [CallerMemberName] string caller = null)
         {
-            Activity(log, applicationName, CustomLevel.Debug, message, null, memberName, data);
+            Activity(log, applicationName, CustomLevel.Debug, message, null, caller, data);
         }
 
         /// <summary>
@@ -35,9 +35,9 @@ namespace Torritix.Obviria.ServiceShell.Logger
         /// </summary>
         [Obsolete("Use logging to Service.log instead")]
         public static void ActivityDebug(this ILog log, string applicationName, Exception exception, LogPropertyDictionary data = null,
-                                         [CallerMemberName] string memberName = null)
+                                         [CallerMemberName] string caller = null)
         {
-            Activity(log, applicationName, CustomLevel.Debug, "Runtime Exception", exception, memberName, data);
+            Activity(log, applicationName, CustomLevel.Debug, "Runtime Exception", exception, caller, data);
         }
 
         /// <summary>

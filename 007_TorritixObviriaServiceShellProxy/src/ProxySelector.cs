@@ -88,7 +88,7 @@ namespace Torritix.Obviria.ServiceShell.Proxy
             var customProxyPort = Settings.General.CustomProxySettings.Port;
             Uri proxy = null;
             Logger.Debug($"Proxy custom server = {customProxyServer}, port = {customProxyPort}");
-            var result = ProxyUriUtility.MakeProxyUri(customProxyServer, customProxyPort, (exc) => Logger.Debug(exc.Message, exc), ref proxy);
+            var result = ProxyUriUtility.MakeProxyUri(customProxyServer, customProxyPort, (exc) => Logger.Debug(exc.Message, exc), out proxy);
             // A null URI means MakeProxyUri could not build an address at all; a non-OK result
             // with a URI present is handled below as a warning.
             if (proxy == null)

@@ -767,9 +767,8 @@ namespace Torritix.Obviria.Scheduler
             }
             else
             {
-                // Counted from CreatedTime, including its time of day, so an event created at
-                // 09:00 counts whole days to today's midnight and the cycle can run a day behind.
-                int differenceInDays = (today - evt.CreatedTime).Days;
+                // Whole days from the creation date, so the cycle starts on the day of creation.
+                int differenceInDays = (today - evt.CreatedTime.Date).Days;
                 // E.g. 10 days since creation with an interval of 3 gives 1, so the last
                 // occurrence was yesterday at TimeOfDay.
                 int timeToChange = (differenceInDays % evt.DayInterval.Value);

@@ -36,7 +36,7 @@ namespace Torritix.Obviria.Configuration.RemoteStorage
         {
             using (_ServiceFactory.Create(out IRegistry registry))
             {
-                registry.SetValue(compositePath, value, valueType);
+                registry.SetValue(compositePath, value, (Microsoft.Win32.RegistryValueKind)valueType);
             }
         }
 

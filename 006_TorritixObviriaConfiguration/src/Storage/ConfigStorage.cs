@@ -1,5 +1,4 @@
 using System;
-using Torritix.Obviria.Configuration.Settings;
 
 namespace Torritix.Obviria.Configuration.Storage
 {

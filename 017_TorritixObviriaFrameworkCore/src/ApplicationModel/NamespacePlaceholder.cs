@@ -1,0 +1,1 @@
+namespace Torritix.Obviria.FrameworkCore.ApplicationModel { internal static class NamespacePlaceholder { } }

@@ -1,0 +1,1 @@
+namespace Torritix.Obviria.FrameworkCore.Security.Permissions { internal static class NamespacePlaceholder { } }

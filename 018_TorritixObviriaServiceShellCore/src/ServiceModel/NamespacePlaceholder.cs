@@ -1,0 +1,1 @@
+namespace Torritix.Obviria.ServiceShell.ServiceModel { internal static class NamespacePlaceholder { } }
