@@ -412,8 +412,9 @@ namespace Torritix.RALTARIO.CLI
 			SendMessageToConsole(UsageInformation.Usage(), true);
 		}
 
-		public static void SendMessageToConsole(string message, bool newline, bool copyToStdError = false)
+		public static void SendMessageToConsole(string message, bool includeNewline = true, bool copyToStdError = false)
 		{
+			bool newline = includeNewline;
 			try
 			{
 				lock (AppIsWorkingLockObject)
@@ -696,13 +697,9 @@ namespace Torritix.RALTARIO.CLI
 
         private static bool IsUserAdministrator()
         {
-            // The process is treated as administrative when any claim value of its Windows
-            // principal contains the well-known SID of the built-in Administrators group.
-            List<System.Security.Claims.Claim> Claims = new List<System.Security.Claims.Claim>(new System.Security.Principal.WindowsPrincipal(WindowsIdentity.GetCurrent()).UserClaims);
-            System.Security.Claims.Claim c = Claims.Find(claim => claim.Value.Contains(ADMINGRP_SID));
-            if (c != null)
-                return true;
-            return false;
+            // The process is treated as administrative when its Windows principal is in the
+            // built-in Administrators group (ADMINGRP_SID); Mono has no UserClaims to search.
+            return new System.Security.Principal.WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
         }
 
         public static string GetVersion()

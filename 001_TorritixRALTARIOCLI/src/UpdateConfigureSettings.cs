@@ -835,7 +835,7 @@ namespace Torritix.RALTARIO.CLI
             string validatedPath = null;
             // Validation messages are logged but not echoed to the console, and the folder does
             // not have to exist already. Only the normalised path is stored.
-            if (FilePathUtility.ValidateDirectoryPath(downloadLocationPath, out validatedPath, false, (exc) => CliLog.LogInfo(exc.Message, false)) == FilePathUtility.PathValidationResult.Success)
+            if (FilePathUtility.ValidateDirectoryPath(downloadLocationPath, ref validatedPath, false, (exc) => CliLog.LogInfo(exc.Message, false)) == FilePathUtility.PathValidationResult.Success)
             {
                 ConfigureSettingsModel.DownloadPath = validatedPath;
                 // DownloadPath is set on the shared model, so any CatalogsPath set earlier on this

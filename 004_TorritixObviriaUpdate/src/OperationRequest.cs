@@ -9,6 +9,7 @@ namespace Torritix.Obviria.Update
     /// </summary>
     [Serializable]
     [KnownType(typeof(UpdatesApplyRequest))]
+    [KnownType(typeof(DriverRestoreRequest))]
     [DataContract(Name = "OperationRequest")]
     public class OperationRequest
     {

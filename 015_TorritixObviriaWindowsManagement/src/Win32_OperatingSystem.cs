@@ -11,7 +11,7 @@ namespace Torritix.Obviria.WindowsManagement
     /// builds a fresh OperatingSystem instead.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-    class Win32_OperatingSystem : IWin32_OperatingSystem
+    public class Win32_OperatingSystem : IWin32_OperatingSystem
     {
         private static readonly ILog _Logger = LogManager.GetLogger(typeof(Win32_OperatingSystem));
         public Win32_OperatingSystemModel Get()

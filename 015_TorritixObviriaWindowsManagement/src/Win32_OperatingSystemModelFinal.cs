@@ -4,6 +4,7 @@ namespace Torritix.Obviria.WindowsManagement
     using System.Runtime.Serialization;
     using System.ServiceModel;
     using System.Linq;
+    using static Torritix.Obviria.FrameworkCore.WMI.OperatingSystem;
 
     /// <summary>
     /// Serializable snapshot of one operating system record. The data contract name is the base

@@ -119,7 +119,8 @@ namespace Torritix.Obviria.ServiceShell.Tests
             {
                 Process process = Process.GetProcessById(int.Parse(File.ReadAllText(_LockFile).Trim()));
                 Process.Start("kill", process.Id.ToString()).WaitForExit();
-                process.WaitForExit(30000);
+                // Mono's WaitForExit does not wait for a process that is not its child.
+                SpinWait.SpinUntil(() => process.HasExited, 30000);
             }
         }
     }

@@ -1,7 +1,6 @@
 using Torritix.Obviria.Configuration;
 using Torritix.Obviria.Configuration.Selector;
 using Torritix.Obviria.UserSettings.Configuration;
-using Torritix.Obviria.UserSettings.Configuration.Settings;
 using Torritix.RALTARIO.CLI.Log;
 using System;
 using System.Collections.Generic;

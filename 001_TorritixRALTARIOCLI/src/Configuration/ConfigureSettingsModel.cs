@@ -1,5 +1,4 @@
 using Torritix.Obviria.UserSettings.Configuration;
-using Torritix.Obviria.UserSettings.Configuration.Settings;
 
 namespace Torritix.RALTARIO.CLI.Configuration
 {

@@ -171,6 +171,12 @@ namespace Torritix.RALTARIO.CLI.Log
 
         }
 
+        /// <summary> Logs the debug line of an operation (sender). </summary>
+        public static void LogDebug(string message, object sender)
+        {
+            LogDebug(message);
+        }
+
         /// <summary> Configures the logger for log file that is output. </summary>
         /// <param name="commands"> The commands. </param>
         public static void ConfigureLogSilent(List<CommandInfo> commands)

@@ -10,6 +10,7 @@ namespace Torritix.RALTARIO.CLI.Operations
     using Torritix.RALTARIO.CLI.Log;
     using Torritix.Obviria.UserSettings.Configuration;
     using Torritix.App.Core;
+    using ServiceAccessor = Torritix.App.Core.ServiceAccessor;
     using Torritix.App.Core.Interop;
     using Torritix.App.Core.Utilities;
 

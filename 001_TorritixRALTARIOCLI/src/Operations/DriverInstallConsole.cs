@@ -1,4 +1,5 @@
 using Torritix.App.Core;
+using ServiceAccessor = Torritix.App.Core.ServiceAccessor;
 using Torritix.App.Core.Configuration;
 using Torritix.Obviria;
 using Torritix.Obviria.Log;
@@ -250,7 +251,7 @@ namespace Torritix.RALTARIO.CLI.Operations
           }
 
           CliLog.LogInfo(reboot ? "Install Success: Reboot required." : "Install Success.", false, true);
-          Program.ReturnCode = reboot ? ReturnCodes.Reboot : ReturnCodes.Normal;
+          Program.ReturnCode = reboot ? ReturnCodes.RebootRequired : ReturnCodes.Normal;
           Program.CanDoReboot = (reboot && _rebootConsent);
         }
         else

@@ -19,6 +19,7 @@ using System.Threading;
 using Torritix.Obviria.IO;
 using Torritix.App.Core.Configuration;
 using Torritix.App.Core;
+using ServiceAccessor = Torritix.App.Core.ServiceAccessor;
 using Torritix.Obviria.UserSettings.Configuration;
 
 namespace Torritix.RALTARIO.CLI.Operations
@@ -109,7 +110,7 @@ namespace Torritix.RALTARIO.CLI.Operations
         {
             get
             {
-                string catalogUrlString = Settings.General.CatalogsPath.FirstOrDefault();
+                string catalogUrlString = ((string[])Settings.General.CatalogsPath).FirstOrDefault();
                 // A null first entry, or the "$TORRITIX$" marker, counts as not custom. Any other
                 // value counts as custom.
                 return (catalogUrlString != null && !catalogUrlString.Equals("$TORRITIX$"));
@@ -277,7 +278,7 @@ namespace Torritix.RALTARIO.CLI.Operations
                 CliLog.LogDebug(string.Format("Filter the update based on registry key FilterApplicableMode - {0}", Settings.UpdateFilter.FilterApplicableMode.ToString()));
                 // Any mode other than None keeps only inventory components. For example, 5 results
                 // with 2 inventory components leave 2.
-                if ((Constants.FilterApplicableModes)Settings.UpdateFilter.FilterApplicableMode != Constants.FilterApplicableModes.None)
+                if ((Obviria.UserSettings.Configuration.Constants.FilterApplicableModes)Settings.UpdateFilter.FilterApplicableMode != Obviria.UserSettings.Configuration.Constants.FilterApplicableModes.None)
                 {
                     //Logic to filter the updates based on the applicable Updatetype category registry keys.
 

@@ -1,0 +1,8 @@
+namespace Torritix.Obviria.Update
+{
+    public enum LogFormat
+    {
+        Unknown,
+        MFormat
+    }
+}

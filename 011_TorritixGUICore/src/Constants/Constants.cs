@@ -1,0 +1,8 @@
+namespace Torritix.GUI.Core.Constants
+{
+    public enum DownloadStatusValue
+    {
+        Success,
+        Failed
+    }
+}
