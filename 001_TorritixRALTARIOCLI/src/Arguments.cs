@@ -9,7 +9,6 @@ using Torritix.App.Core.Utilities;
 using Torritix.App.Core;
 using Torritix.RALTARIO.CLI.Log;
 using Torritix.RALTARIO.CLI.Configuration;
-using Torritix.RALTARIO.CLI.Helper;
 
 namespace Torritix.RALTARIO.CLI
 {
@@ -1238,9 +1237,9 @@ namespace Torritix.RALTARIO.CLI
 
                 // If the set of input options common between supported settings only options and
                 // supported shared command options contains the option we are looking for then error.
-                List<string> settingsOnlyOptions = inputOptions.Except(Arguments.SharedCommandOptions).ToList();
+                List<string> settingsOnlyOptions = inputOptions.Except(Arguments.SharedCommandOptions, StringComparer.OrdinalIgnoreCase).ToList();
 
-                return (settingsOnlyOptions.Count > 1) && (settingsOnlyOptions.Contains(opt));
+                return (settingsOnlyOptions.Count > 1) && (settingsOnlyOptions.Contains(opt, StringComparer.OrdinalIgnoreCase));
             }
 
             // Else is not a setting only option we are looking at

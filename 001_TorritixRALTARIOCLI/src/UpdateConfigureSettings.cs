@@ -1,9 +1,6 @@
 using Torritix.App.Core.Configuration;
-using Torritix.App.Core.Model;
 using Torritix.App.Core.Utilities;
-using Torritix.App.Core.Utilities.Communication;
 using Torritix.RALTARIO.CLI.Configuration;
-using Torritix.RALTARIO.RebootService.CLI.Shared;
 using System;
 using Torritix.Obviria.Configuration;
 using Torritix.Obviria.Configuration.Transform;
@@ -1283,11 +1280,11 @@ namespace Torritix.RALTARIO.CLI
             // The comparison ignores case, so "ENABLE" and "Enable" both lock the settings.
             if (value.Equals(ENABLE, StringComparison.InvariantCultureIgnoreCase))
             {
-                RALTARIOCfg.LockSettings = true;
+                DCUCfg.LockSettings = true;
             }
             else if (value.Equals(DISABLE, StringComparison.InvariantCultureIgnoreCase))
             {
-                RALTARIOCfg.LockSettings = false;
+                DCUCfg.LockSettings = false;
             }
             else
             {

@@ -52,10 +52,10 @@ namespace Torritix.Obviria.UpdateTelemetry.Proxy.MessageClient
             var exceptionReachedEventArgsType = MessageClientConfiguration.MessageClientAssembly.GetType("Torritix.Pla.P1.MessageClient.Exceptions.ExceptionReachedEventArgs");
             var exceptionEventHandlerType = MessageClientConfiguration.MessageClientAssembly.GetType("Torritix.Pla.P1.MessageClient.QueueMessageClient+ExceptionEventHandler");
             var original_ExceptionMethodInfo = typeof(QueueMessageClient).GetMethod(nameof(Original_Exception), BindingFlags.NonPublic | BindingFlags.Instance);
-            var newEventArgsConstructorInfo = typeof(Asimov.UpdateTelemetry.Proxy.MessageClient.Exceptions.ExceptionReachedEventArgs).GetConstructor(new Type[] { typeof(object) });
+            var newEventArgsConstructorInfo = typeof(Torritix.Obviria.UpdateTelemetry.Proxy.MessageClient.Exceptions.ExceptionReachedEventArgs).GetConstructor(new Type[] { typeof(object) });
 
             var p0 = Expression.Parameter(typeof(object), "sender");
-            var p1 = Expression.Parameter(typeof(Asimov.UpdateTelemetry.Proxy.MessageClient.Exceptions.ExceptionReachedEventArgs), "e");
+            var p1 = Expression.Parameter(typeof(Torritix.Obviria.UpdateTelemetry.Proxy.MessageClient.Exceptions.ExceptionReachedEventArgs), "e");
             var p2 = Expression.Parameter(exceptionReachedEventArgsType, "sourcee");
 
             // The lambda takes sender and the wrapped args only; the "e" parameter declared above

@@ -18,10 +18,10 @@ namespace Torritix.Obviria.UserSettings.Configuration
         {
             private static readonly ConfigHandler _ConfigHandler = ConfigManager.GetHandler(typeof(General));
 
-            public static ConfigValue<string> DownloadPath { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
+            public static ConfigValue<string> DownloadPath { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
             public static ConfigValue<string[]> CatalogsPath { get { return _ConfigHandler.Get(new string[0]); } set { _ConfigHandler.Set(value); } }
-            public static ConfigValue<string> BIOSPassword { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
-            public static ConfigValue<string> BIOSEncryptionKey { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
+            public static ConfigValue<string> BIOSPassword { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
+            public static ConfigValue<string> BIOSEncryptionKey { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
             public static ConfigValue<bool> SuspendBitLocker { get { return _ConfigHandler.Get(false); } set { _ConfigHandler.Set(value); } }
             public static ConfigValue<bool> UserConsent { get { return _ConfigHandler.Get(false); } set { _ConfigHandler.Set(value); } }
             public static ConfigValue<bool> TestMode { get { return _ConfigHandler.Get(false); } set { _ConfigHandler.Set(value); } }
@@ -45,7 +45,7 @@ namespace Torritix.Obviria.UserSettings.Configuration
                 private static readonly ConfigHandler _ConfigHandler = ConfigManager.GetHandler(typeof(CustomProxySettings));
 
                 public static ConfigValue<bool> UseDefaultProxy { get { return _ConfigHandler.Get(true); } set { _ConfigHandler.Set(value); } }
-                public static ConfigValue<string> Server { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
+                public static ConfigValue<string> Server { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
                 public static ConfigValue<int?> Port { get { return _ConfigHandler.Get(default(int?)); } set { _ConfigHandler.Set(value); } }
                 public static ConfigValue<bool> UseAuthentication { get { return _ConfigHandler.Get(false); } set { _ConfigHandler.Set(value); } }
 
@@ -53,9 +53,9 @@ namespace Torritix.Obviria.UserSettings.Configuration
                 {
                     private static readonly ConfigHandler _ConfigHandler = ConfigManager.GetHandler(typeof(ProxyAuthentication));
 
-                    public static ConfigValue<string> UserName { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
-                    public static ConfigValue<string> Password { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
-                    public static ConfigValue<string> Domain { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
+                    public static ConfigValue<string> UserName { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
+                    public static ConfigValue<string> Password { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
+                    public static ConfigValue<string> Domain { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
                 }
             }
         }
@@ -65,7 +65,7 @@ namespace Torritix.Obviria.UserSettings.Configuration
             private static readonly ConfigHandler _ConfigHandler = ConfigManager.GetHandler(typeof(AdvancedDriverRestore));
 
             public static ConfigValue<bool> IsAdvancedDriverRestoreEnabled { get { return _ConfigHandler.Get(true); } set { _ConfigHandler.Set(value); } }
-            public static ConfigValue<string> CabPath { get { return _ConfigHandler.Get(default(string)); } set { _ConfigHandler.Set(value); } }
+            public static ConfigValue<string> CabPath { get { return _ConfigHandler.Get(string.Empty); } set { _ConfigHandler.Set(value); } }
             public static ConfigValue<bool> IsCabSourceTorritix { get { return _ConfigHandler.Get(true); } set { _ConfigHandler.Set(value); } }
         }
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Torritix.Obviria.Logging;
-using Torritix.Obviria.Scheduling;
 using Torritix.Obviria.Update;
 using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.Obviria.UserSettings.Configuration.Constants;
-using Torritix.Obviria.UserSettings.Scheduler;
 
 namespace Torritix.RALTARIO.CLI.Operations {
     #region Delegates

@@ -2,7 +2,6 @@ using Torritix.App.Core;
 using ServiceAccessor = Torritix.App.Core.ServiceAccessor;
 using Torritix.App.Core.Configuration;
 using Torritix.Obviria;
-using Torritix.Obviria.Log;
 using Torritix.Obviria.Update;
 using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.RALTARIO.CLI;

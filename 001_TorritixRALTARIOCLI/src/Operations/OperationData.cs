@@ -3,11 +3,8 @@ namespace Torritix.RALTARIO.CLI.Operations
     using Torritix.App.Core.UpdateFilters;
     using Torritix.App.Core.Utilities;
     using Torritix.Obviria.Configuration;
-    using Torritix.Obviria.Core;
     using Torritix.Obviria.FrameworkCore;
-    using Torritix.Obviria.FrameworkCore.Log;
     using Torritix.Obviria.UpdateClient;
-    using Torritix.Obviria.UpdateClient.Cab;
     using Torritix.Obviria.UserSettings.Configuration;
     using Torritix.RALTARIO.CLI.Log;
     using System;

@@ -53,6 +53,7 @@ namespace Torritix.Obviria.ServiceShell.Core
                 }
 
                 var factory = new ChannelFactory<T>(containerEndpoint.Binding, new EndpointAddress(address));
+                MessageInspectorBehavior.AddServiceKnownTypes(factory.Endpoint.Contract);
                 service = factory.CreateChannel();
                 return new Channel(factory, (ICommunicationObject)service);
             }

@@ -17,7 +17,14 @@ namespace Torritix.App.Core.ServiceAccessor
             {
                 return ServiceControlManager.IsRunning(serviceName);
             }
+            return GetServiceControllerStatus(serviceName);
+        }
 
+        /// <summary>
+        /// Apart, so that Mono (whose ServiceController lacks StartType) never compiles it.
+        /// </summary>
+        private static bool GetServiceControllerStatus(string serviceName)
+        {
             using (var serviceController = new ServiceController(serviceName))
             {
                 ServiceControllerStatus status;

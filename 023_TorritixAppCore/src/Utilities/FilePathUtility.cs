@@ -66,9 +66,9 @@ namespace Torritix.App.Core.Utilities
         {
             switch (result)
             {
-                case PathValidationResult.NotFound: return $"The path given for -{option} does not exist.";
-                case PathValidationResult.InvalidExtension: return $"The file given for -{option} has an unsupported extension.";
-                default: return $"The path given for -{option} is invalid.";
+                case PathValidationResult.NotFound: return $"The path given for '{option.TrimStart('-')}' does not exist.";
+                case PathValidationResult.InvalidExtension: return $"The file given for '{option.TrimStart('-')}' has an unsupported extension.";
+                default: return $"The path given for '{option.TrimStart('-')}' is invalid.";
             }
         }
 
