@@ -17,7 +17,7 @@ using Torritix.Obviria.Update.Operations.Actions;
 using Torritix.Obviria.Update.Proxy;
 using Torritix.Obviria.Update.Reporting;
 using Torritix.Obviria.Update.Steps;
-using Torritix.Obviria.Update.Verification;
+using Torritix.Obviria.Verification;
 using Torritix.Obviria.Update.XmlModels;
 using Torritix.Obviria.Update.XmlModels.ADR;
 using Torritix.Obviria.Update.XmlModels.Inventory.Components;
@@ -390,7 +390,7 @@ namespace Torritix.Obviria.Update.Operations
             _DriverLibraryInstaller.InstallAll((progress) =>
             {
                 AbortIfCanceled(cancellationToken, CleanUpWorkingFolder);
-                UpdateStage(progress.Index, progress.Total, progress.Driver.DeviceDescription, showPercent: true);
+                UpdateStage(progress.Index, progress.Total, progress.Driver.DeviceDescription);
 
                 _Logger.ActivityNormal(
                     ApplicationName,
@@ -413,7 +413,7 @@ namespace Torritix.Obviria.Update.Operations
                         {"Data", progress.DPInstLog}
                     }
                 );
-            }, isRefresh: true);
+            }, reinstall: true);
 
             // The inventory is archived only after both install passes have finished.
             ArchiveInventoryXmlFile();

@@ -25,7 +25,7 @@ namespace Torritix.Obviria.Update.Operations
         protected override OperationResult Main(CancellationToken cancellationToken)
         {
             // The second argument is passed as true; its meaning is defined by the base class.
-            SystemInventory systemInventory = GetSystemInventory(cancellationToken, true);
+            Inventory systemInventory = GetSystemInventory(cancellationToken, true);
 
             return new InventoryData(systemInventory);
         }

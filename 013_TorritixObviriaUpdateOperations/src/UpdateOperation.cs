@@ -32,6 +32,8 @@ using Torritix.Obviria.Update.Plugin;
 using Torritix.Obviria.UpdateTelemetry.Platinum;
 using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.Obviria.Verification;
+using Torritix.Obviria.Transfer;
+using Constants = Torritix.Obviria.UserSettings.Configuration.Constants;
 using HostStage = Torritix.Obviria.Update.Custom.HostStage;
 using Torritix.Obviria.Update.Operations.Domain;
 using Torritix.Obviria.Update.Operations.Domain.Models;
@@ -666,7 +668,7 @@ namespace Torritix.Obviria.Update.Operations
 
                 _Logger.Info($"Torritix Improvement Program Participation: {hasUserGivenConsent}");
 
-                var proxy = ProxySelector.GetAutoSelectedWebProxy(new Uri("https://tm-sdk.platinumai.net"));
+                var proxy = ProxySelector.GetAutoSelectedWebProxy(new Uri("https://tm-sdk.platinumai.net"), ProxyInfo);
 
                 // A telemetry client is created and disposed for each package, so every started
                 // event is paired with completed or failed within this block.
@@ -1189,7 +1191,7 @@ namespace Torritix.Obviria.Update.Operations
 
                 _Logger.Info($"Torritix Improvement Program Participation: {hasUserGivenConsent}");
 
-                var proxy = ProxySelector.GetAutoSelectedWebProxy(new Uri("https://tm-sdk.platinumai.net"));
+                var proxy = ProxySelector.GetAutoSelectedWebProxy(new Uri("https://tm-sdk.platinumai.net"), ProxyInfo);
 
                 using (var telemetry = new PlatinumEventing(ApplicationName, ApplicationVersion, telemetryDataDirectory, proxy, hasUserGivenConsent, 60))
                 {
@@ -2080,7 +2082,7 @@ namespace Torritix.Obviria.Update.Operations
         {
             string systemId = string.Empty;
 
-            LegacyDcuConfigParameters parameters = new LegacyDcuConfigParameters(inventoryFile, catalogUri, systemId, ignoreComponentCustomLists: true);
+            LegacyDcuConfigParameters parameters = new LegacyDcuConfigParameters(inventoryFile, catalogUri, systemId, isCustomListsIgnored: true);
 
             return ApplicabilityConfig.GetPdkUpdateConfig(ApplicationIdentifier, proxy, parameters);
         }
@@ -2205,7 +2207,7 @@ namespace Torritix.Obviria.Update.Operations
                 #region ApplicabilityCacheData 
 
                 // Devices are left null because ISV results are cached separately.
-                IList<IsvDevice> devices = null; // cache data is fresh call, nothing will be here
+                List<IsvDevice> devices = null; // cache data is fresh call, nothing will be here
 
                 var cacheData = new ApplicabilityCacheData(packages, localPluginManager, pluginRequestInfo, devices);
 
@@ -2302,7 +2304,7 @@ namespace Torritix.Obviria.Update.Operations
 
             // Regular packages and plugin data are left null because this cache holds only ISV
             // devices.
-            IList<TorritixUpdatePackageInfo> packages = null; // cache data is fresh call, nothing will be here
+            List<TorritixUpdatePackageInfo> packages = null; // cache data is fresh call, nothing will be here
             PluginManager localPluginManager = null; // cache data is fresh call, nothing will be here
             Dictionary<Guid, ComponentRequestInfo> pluginRequestInfo = null; // cache data is fresh call, nothing will be here
 

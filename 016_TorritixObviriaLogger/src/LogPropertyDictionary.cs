@@ -15,9 +15,13 @@ namespace Torritix.Obviria.Logger
         private readonly Dictionary<string, object> _Items = new Dictionary<string, object>();
 
         /// <summary>
-        /// Null when the key is absent.
+        /// Null when the key is absent; setting adds or replaces the value.
         /// </summary>
-        public object this[string key] => _Items.TryGetValue(key, out var value) ? value : null;
+        public object this[string key]
+        {
+            get { return _Items.TryGetValue(key, out var value) ? value : null; }
+            set { _Items[key] = value; }
+        }
 
         /// <summary>
         /// Throws ArgumentException when the key is already present.

@@ -8,11 +8,19 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace Torritix.Obviria.Verification
 {
+    /// <summary>
+    /// Names of one algorithm share a value.
+    /// </summary>
     public enum HashType
     {
         Md5,
+        MD5 = Md5,
         SHA,
-        SHA256
+        SHA1 = SHA,
+        SHA256,
+        SHA_256 = SHA256,
+        SHA_384,
+        SHA_512
     }
 
     /// <summary>
@@ -27,7 +35,7 @@ namespace Torritix.Obviria.Verification
         /// </summary>
         public static bool IsSigned(string filePathName)
         {
-            return Environment.OSVersion.Platform == PlatformID.Win32NT ? WinVerifyTrust(filePathName) : OpenSslVerify(filePathName);
+            return Environment.OSVersion.Platform == PlatformID.Win32NT ? WinVerifyTrust(filePathName) : OpenSslVerify(filePathName, out string signerSubject);
         }
 
         /// <summary>
@@ -35,6 +43,12 @@ namespace Torritix.Obviria.Verification
         /// </summary>
         public static bool IsTorritixSigned(string filePathName)
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                // Mono reads the signer of PE files only; osslsigncode names it for cabs too.
+                return OpenSslVerify(filePathName, out string signerSubject) && signerSubject.Split('/').Contains(TORRITIX_ORGANIZATION);
+            }
+
             if (!IsSigned(filePathName))
             {
                 return false;
@@ -44,9 +58,34 @@ namespace Torritix.Obviria.Verification
             return signer.Subject.Split(',').Select(part => part.Trim()).Contains(TORRITIX_ORGANIZATION);
         }
 
+        /// <summary>
+        /// True when the file's signature is valid and its signer is Torritix; false also when the
+        /// check itself fails.
+        /// </summary>
+        public static bool SafeIsTorritixSigned(this string filePathName)
+        {
+            try
+            {
+                return IsTorritixSigned(filePathName);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The catalog's hash algorithm (Torritix.Obviria.Update.HashAlgorithm) mapped to its HashType.
+        /// </summary>
+        public static bool VerifyHash(string filePathName, string expectedHash, Update.HashAlgorithm hashAlgorithm)
+        {
+            var hashTypes = new[] { HashType.Md5, HashType.SHA1, HashType.SHA_256, HashType.SHA_384, HashType.SHA_512 };
+            return VerifyHash(filePathName, expectedHash, hashTypes[(int)hashAlgorithm]);
+        }
+
         public static bool VerifyHash(string filePathName, string expectedHash, HashType hashType = HashType.Md5)
         {
-            using (HashAlgorithm algorithm = hashType == HashType.Md5 ? (HashAlgorithm)MD5.Create() : hashType == HashType.SHA ? SHA1.Create() : SHA256.Create())
+            using (HashAlgorithm algorithm = CreateAlgorithm(hashType))
             using (var stream = File.OpenRead(filePathName))
             {
                 string actualHash = BitConverter.ToString(algorithm.ComputeHash(stream)).Replace("-", string.Empty);
@@ -54,11 +93,28 @@ namespace Torritix.Obviria.Verification
             }
         }
 
+        private static HashAlgorithm CreateAlgorithm(HashType hashType)
+        {
+            switch (hashType)
+            {
+                case HashType.Md5:
+                    return MD5.Create();
+                case HashType.SHA:
+                    return SHA1.Create();
+                case HashType.SHA_384:
+                    return SHA384.Create();
+                case HashType.SHA_512:
+                    return SHA512.Create();
+                default:
+                    return SHA256.Create();
+            }
+        }
+
         /// <summary>
         /// Off Windows, osslsigncode checks the signature, the file's digest and the chain against
         /// the machine's trusted roots.
         /// </summary>
-        private static bool OpenSslVerify(string filePathName)
+        private static bool OpenSslVerify(string filePathName, out string signerSubject)
         {
             var startInfo = new ProcessStartInfo("osslsigncode", $"verify -in \"{filePathName}\" -CAfile /etc/ssl/certs/ca-certificates.crt")
             {
@@ -68,9 +124,11 @@ namespace Torritix.Obviria.Verification
             };
             using (var process = Process.Start(startInfo))
             {
-                process.StandardOutput.ReadToEnd();
+                string output = process.StandardOutput.ReadToEnd();
                 process.StandardError.ReadToEnd();
                 process.WaitForExit();
+                // The first "Subject: /CN=…/O=…" line is the signer's.
+                signerSubject = output.Split('\n').Select(line => line.Trim()).FirstOrDefault(line => line.StartsWith("Subject:", StringComparison.Ordinal))?.Substring(8).Trim() ?? string.Empty;
                 return process.ExitCode == 0;
             }
         }

@@ -11,9 +11,6 @@ using Torritix.Obviria.Update.Custom;
 using Torritix.Obviria.UpdateTelemetry.Principal;
 using Torritix.Obviria.Update.Plugin;
 using Torritix.Obviria.Update.Classic;
-using ComponentType = Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer.UpdateObjects.ComponentType;
-using Category = Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer.UpdateObjects.Category;
-using Criticality = Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer.UpdateObjects.Criticality;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer;
 using Torritix.Obviria.Transfer;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.Common;
@@ -247,7 +244,7 @@ namespace Torritix.Obviria.Update.Operations.Domain
             // means the real current date is used.
             _testDate = testDate;
             // This call overwrites the catalog type on the caller's config object.
-            config.CatalogType = ApplicabilityConfig.IsCustomPdkCatalog(ClientCatalogType.Pdk) ? ClientCatalogType.CustomPdkCatalog : ClientCatalogType.Pdk;
+            config.CatalogType = ApplicabilityConfig.IsCustomPdkCatalog(ClientCatalogType.Pdk) ? ClientCatalogType.CustomPdk : ClientCatalogType.Pdk;
             return GetUpdateComponentInfo(config);
 
 		}
@@ -306,7 +303,7 @@ namespace Torritix.Obviria.Update.Operations.Domain
 							// context and its target path stays inside the plugin download folder;
 							// otherwise the item is still reported, with state Failed.
 							if (requestItemInfo.IsValid(pluginHood.PluginContext) && Updates.CheckPathIsCanonicalize(Settings.General.PluginDownloadPath,requestItemInfo.FilePathName) &&
-								RemoteFile.Download(appName, requestItemInfo.RequestUri, requestItemInfo.FilePathName, proxyInfo, cancellationToken, throwException: false))
+								RemoteFile.Download(appName, requestItemInfo.RequestUri, requestItemInfo.FilePathName, proxyInfo, cancellationToken))
 							{
 								responseState = ResponseState.Success;
 							}

@@ -252,13 +252,13 @@ namespace Torritix.Obviria.Update.Operations.Domain
 
          // PDK is default in this code path
          var precedence =
-            Update.Operations.Domain.LegacyDCU.Common.PrecedenceFlags.Blacklist |
-            Update.Operations.Domain.LegacyDCU.Common.PrecedenceFlags.Greenlist;
+            PrecedenceFlags.Blacklist |
+            PrecedenceFlags.Greenlist;
 
          if (IsTorritixUpdate)
          {
             // exception, Hidden Updates by design is only for Torritix Update Client
-            precedence |= Update.Operations.Domain.LegacyDCU.Common.PrecedenceFlags.Hiddenlist;
+            precedence |= PrecedenceFlags.Hiddenlist;
          }
 
          return precedence;

@@ -328,7 +328,7 @@ namespace Torritix.Obviria.Update.Operations.Domain
                     // before the real extraction starts.
                     string arguments = $"-d \"{sourceCabFilePath}\"";
 
-                    var executionOperation = ExecutionFactory.CreateExecution(ExpandExePath, arguments, true, true);
+                    var executionOperation = Expand.CreateExecution(ExpandExePath, arguments, true, true);
                     if (executionOperation.StartAsync().Result == ExecutionStatus.Completed)
                     {
                         expandAllCount = GetExpandedFileCount(executionOperation.StandardExecutionOutput,
@@ -380,7 +380,7 @@ namespace Torritix.Obviria.Update.Operations.Domain
                 // paths are quoted so that spaces in them are kept.
                 string arguments = $@"-r -f:* ""{sourceCabFilePath}"" ""{targetDirectory}""";
                 var executionResult =
-                    ExecutionFactory.CreateExecution(ExpandExePath, arguments, true, true).StartAsync().Result;
+                    Expand.CreateExecution(ExpandExePath, arguments, true, true).StartAsync().Result;
                 // The flag is set before returning on both the success and failure paths, so the
                 // progress loop always stops.
                 isFileTransferComplete = true;
@@ -420,7 +420,7 @@ namespace Torritix.Obviria.Update.Operations.Domain
                 var arguments =
                     $@"-r -f:""{targetFileName}"" ""{sourceCabFilePath}"" ""{targetFileParentPath}""";
 
-                var executionOp = ExecutionFactory.CreateExecution(ExpandExePath, arguments, true, true, null, true);
+                var executionOp = Expand.CreateExecution(ExpandExePath, arguments, true, true, null, true);
 
                 // Taken before extraction starts, so the last-write time set below is the moment
                 // extraction began, not when it finished.

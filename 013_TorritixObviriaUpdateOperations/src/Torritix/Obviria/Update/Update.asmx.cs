@@ -107,7 +107,7 @@ namespace Torritix.Obviria.Update
             CheckAndSendOneTimeEventsIfNeeded(applicationInfo);
             _Logger.Debug("Getting inventory data...");
             _Logger.ActivityNormal(applicationInfo.Name, "Getting inventory data...", caller: CALLER);
-            return _OperationContainer.Start(new GetInventoryDataOperation(applicationInfo, caller: CALLER));
+            return _OperationContainer.Start(new GetInventoryDataOperation(applicationInfo, null, CALLER));
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Torritix.Obviria.Update.XmlModels
             return osComponents;
         }
 
-        public static List<SoftwareComponent> GetSystemComponents(List<SoftwareComponent> components, ScanInventory inventory)
+        public static List<SoftwareComponent> GetSystemComponents(this List<SoftwareComponent> components, ScanInventory inventory)
         {
             components = RemoveLinuxComponents(components);
             // Get all components matching the on-system Platform BIOS ID

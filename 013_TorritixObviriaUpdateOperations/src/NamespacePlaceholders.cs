@@ -1,0 +1,22 @@
+// Namespaces that the engine's files import but take nothing from.
+namespace Torritix.Obviria.Update.Operations.SPI { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Operations.Actions { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Operations.Domain.DCUSettings { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Operations.Domain.References.Download { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.SPI { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Steps { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Reporting { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Proxy { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Client { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Classic { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Common { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.Common.Tools { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.XmlModels.Inventory.Components { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Update.XmlModels.LifeCycleController.PreResult { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Notifications.Proxy { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.ServiceShell.Networking.Manager { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.ApplicationSettings.CommonLibrary { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Analytics { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.Configuration.Introspection { internal static class NamespacePlaceholder { } }
+namespace Torritix.UpdatePackage.Util { internal static class NamespacePlaceholder { } }
+namespace Torritix.Obviria.UpdateTelemetry.Principal { internal static class NamespacePlaceholder { } }

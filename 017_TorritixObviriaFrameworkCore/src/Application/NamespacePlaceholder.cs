@@ -1,0 +1,1 @@
+namespace Torritix.Obviria.FrameworkCore.Application { internal static class NamespacePlaceholder { } }

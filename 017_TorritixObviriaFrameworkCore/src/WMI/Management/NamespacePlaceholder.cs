@@ -1,0 +1,1 @@
+namespace Torritix.Obviria.FrameworkCore.WMI.Management { internal static class NamespacePlaceholder { } }

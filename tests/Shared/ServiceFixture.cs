@@ -1,0 +1,139 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Torritix.Obviria.ServiceShell.Configuration;
+using Torritix.Stubs.Device;
+
+namespace Torritix.Tests.Shared
+{
+    /// <summary>
+    /// Runs the built service (bin/Torritix.Obviria.ServiceShell) under mono-service with a
+    /// registry and a simulated machine of its own (a copy of stubs/device/Machine.xml). This process and
+    /// the programs it starts share them through the environment.
+    /// </summary>
+    public sealed class ServiceFixture : IDisposable
+    {
+        public static readonly string BinDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+        private static readonly string ServiceDirectory = Path.Combine(BinDirectory, "Torritix.Obviria.ServiceShell");
+
+        private readonly string _LockFile;
+        private readonly FileStream _MachineLock;
+
+        public string Directory { get; }
+        public string MachineFile { get; }
+
+        public ServiceFixture()
+        {
+            // One service at a time on this machine: the programs reach it on the default ports.
+            _MachineLock = new FileStream(Path.Combine(Path.GetTempPath(), "Torritix.Tests.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            while (!SpinWait.SpinUntil(() => TryLock(_MachineLock), 200))
+            {
+            }
+            Directory = Path.Combine(Path.GetTempPath(), "Torritix.Tests", Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(Directory);
+            MachineFile = Path.Combine(Directory, "Machine.xml");
+            // A fresh copy of the machine as stubs/device describes it.
+            File.Copy(typeof(SimulatedDevice).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(attribute => attribute.Key == "MachineFile").Value, MachineFile);
+            // Where the Service Control Manager's stand-in looks for mono-service's lock file.
+            _LockFile = Path.Combine(Directory, "TorritixClientManagementService.lock");
+            Environment.SetEnvironmentVariable("TORRITIX_SERVICE_LOCK_DIR", Directory);
+            Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, MachineFile);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Directory, "registry"));
+            ConfigureConfiguration.Default();
+            Start();
+        }
+
+        /// <summary>
+        /// Runs a program of bin/ (e.g. "Torritix.RALTARIO.CLI/Torritix.RALTARIO.CLI.exe") in the
+        /// fixture's folder and returns its exit code and output.
+        /// </summary>
+        public (int exitCode, string output) Run(string program, string arguments)
+        {
+            var startInfo = new ProcessStartInfo("mono", $"\"{Path.Combine(BinDirectory, program)}\" {arguments}")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = Directory
+            };
+            using (Process process = Process.Start(startInfo))
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(120000))
+                {
+                    // Mono prints every thread's stack on SIGQUIT.
+                    Process.Start("kill", $"-QUIT {process.Id}").WaitForExit();
+                    Thread.Sleep(2000);
+                    process.Kill();
+                    throw new TimeoutException($"{program} {arguments} did not end: {output.Result}");
+                }
+                return (process.ExitCode, output.Result);
+            }
+        }
+
+        public void Change(Action<XElement> change)
+        {
+            XDocument machine = XDocument.Load(MachineFile);
+            change(machine.Root);
+            machine.Save(MachineFile);
+        }
+
+        public void Restart()
+        {
+            Stop();
+            Start();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            System.IO.Directory.Delete(Directory, true);
+            _MachineLock.Dispose();
+        }
+
+        private static bool TryLock(FileStream stream)
+        {
+            try
+            {
+                stream.Lock(0, 1);
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
+        private void Start()
+        {
+            var startInfo = new ProcessStartInfo("mono-service", $"-l:{_LockFile} -d:{ServiceDirectory} Torritix.Obviria.ServiceShell.exe") { UseShellExecute = false };
+            startInfo.EnvironmentVariables["MONO_PATH"] = ServiceDirectory;
+            Process.Start(startInfo).WaitForExit();
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    SystemManufacturer.GetSystemManufacturerViaService();
+                    return;
+                }
+                catch (Exception) when (attempt < 60)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Process.WaitForExit returns at once on Mono for a process that is not a child.
+        /// </summary>
+        private void Stop()
+        {
+            Process service = Process.GetProcessById(int.Parse(File.ReadAllText(_LockFile).Trim()));
+            Process.Start("kill", service.Id.ToString()).WaitForExit();
+            SpinWait.SpinUntil(() => service.HasExited, 30000);
+        }
+    }
+}
