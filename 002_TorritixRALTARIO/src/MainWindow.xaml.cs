@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Torritix.RALTARIO.Views;
-using Torritix.UserSettings.Configuration;
 using Torritix.Obviria.Logger;
 
 namespace Torritix.RALTARIO

@@ -7,14 +7,17 @@ namespace Torritix.Obviria.Update.Operations
 {
     /// <summary>
     /// Runs the service's operations one at a time and keeps them, so that their progress and
-    /// results can be asked for by id. The reboot state is the one of the last apply result.
+    /// results can be asked for by id. The reboot state is the one of the last apply result, until
+    /// the machine boots again (on Windows the reboot also restarts the service).
     /// </summary>
     internal sealed class OperationContainer
     {
         private readonly object _Sync = new object();
         private readonly Dictionary<Guid, Operation> _Operations = new Dictionary<Guid, Operation>();
         private Operation _Current;
+        private Operation _RebootStateOf;
         private bool _IsRebootRequired;
+        private DateTime _BootTime;
 
         /// <summary>
         /// True when no operation runs.
@@ -31,7 +34,8 @@ namespace Torritix.Obviria.Update.Operations
         }
 
         /// <summary>
-        /// True when the last finished apply operation asked for a reboot.
+        /// True when the last finished apply operation asked for a reboot and the machine has not
+        /// booted since.
         /// </summary>
         public bool IsRebootRequired
         {
@@ -40,7 +44,7 @@ namespace Torritix.Obviria.Update.Operations
                 lock (_Sync)
                 {
                     TakeRebootState(_Current);
-                    return _IsRebootRequired;
+                    return _IsRebootRequired && _BootTime == new FrameworkCore.WMI.OperatingSystem().LastBootUpTime;
                 }
             }
         }
@@ -60,6 +64,8 @@ namespace Torritix.Obviria.Update.Operations
                 TakeRebootState(_Current);
                 _Current = operation;
                 _Operations.Add(operation.Id, operation);
+                // Taken when it ends, so that the boot time is the one the operation ran in.
+                operation.Completed += (sender, e) => { lock (_Sync) { TakeRebootState(operation); } };
                 operation.Start();
                 return operation.Id;
             }
@@ -126,9 +132,11 @@ namespace Torritix.Obviria.Update.Operations
 
         private void TakeRebootState(Operation operation)
         {
-            if (operation != null && operation.IsCompleted && !operation.IsFaulted && !operation.IsCanceled && operation.Result is ApplyOperationResult applyResult)
+            if (operation != null && operation != _RebootStateOf && operation.IsCompleted && !operation.IsFaulted && !operation.IsCanceled && operation.Result is ApplyOperationResult applyResult)
             {
+                _RebootStateOf = operation;
                 _IsRebootRequired = applyResult.IsRebootRequired;
+                _BootTime = new FrameworkCore.WMI.OperatingSystem().LastBootUpTime;
             }
         }
     }

@@ -146,6 +146,8 @@ namespace Torritix.Obviria.Transfer
             }
             _Request = request;
             _Cancellation.Token.ThrowIfCancellationRequested();
+            // Like BITS, the target's folder (the catalog path's folders) is made when missing.
+            Directory.CreateDirectory(Path.GetDirectoryName(partPath));
 
             Interlocked.Exchange(ref _BytesTransferred, 0);
             using (var response = request.GetResponse())

@@ -44,6 +44,8 @@ namespace Torritix.Tests.Shared
             Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, MachineFile);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Directory, "registry"));
             ConfigureConfiguration.Default();
+            // A scheduler store of its own, so the service runs no event of the machine's store.
+            ServiceCfg.UpdateScheduler.SchedulerStorageFullPath = Path.Combine(Directory, "Scheduler.xml");
             Start();
         }
 

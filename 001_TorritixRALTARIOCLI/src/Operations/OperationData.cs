@@ -377,12 +377,10 @@ namespace Torritix.RALTARIO.CLI.Operations
                         }
                         else
                         {
-                            // Any option other than the three filter options replaces everything
-                            // built so far with the stored default filter. The result therefore
-                            // depends on dictionary key order: a filter option seen after such an
-                            // option is And-ed onto the default, while one seen before it is
-                            // discarded.
-                            filter = UpdateFilters.GetFilterExpression();
+                            // Any option other than the three filter options starts from the
+                            // stored default filter when no filter was built yet; a filter option
+                            // seen after it is And-ed onto the default, one seen before it is kept.
+                            filter = filter ?? UpdateFilters.GetFilterExpression();
                         }
                     }
                 }

@@ -44,7 +44,7 @@ namespace Torritix.RALTARIO.CLI.Operations
         {
             // The report file name is fixed, so the path argument is treated as a directory. An
             // existing report file there is replaced, because File.Create truncates it.
-            string file = path + "\\" + FILENAME;
+            string file = Path.Combine(path, FILENAME);
 
             //// Create the serializer targetting the current class object 
             //// so that the same properties are considered to be written

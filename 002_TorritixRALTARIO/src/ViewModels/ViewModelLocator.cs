@@ -4,7 +4,7 @@ using System.Reflection;
 
 using Torritix.RALTARIO.ViewModels.Interface;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Torritix.GUI.Core.Windows;
 using Torritix.App.Core.Configuration;

@@ -3,12 +3,6 @@ using System.Security.Policy;
 using System.Windows;
 using System.Windows.Controls;
 using Torritix.Obviria.Logger;
-using Torritix.RALTARIO.Interop;
-using Torritix.RALTARIO.Models;
-using Torritix.RALTARIO.Powershell;
-using Torritix.RALTARIO.View_Models;
-using Torritix.UserSettings.Configuration;
-using ModelAccessBIOS = Torritix.RALTARIO.Models.ModelAccessBIOS;
 
 namespace Torritix.RALTARIO.Views
 {
@@ -39,6 +33,12 @@ namespace Torritix.RALTARIO.Views
             App.Current.ViewModelLocator.BIOSSettingsViewModel.EnableShowPassword(true);
             // Unhooked so refocusing does not erase a password already entered.
             pwdBox.GotFocus -= PasswordBox_GotFocus;
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // A PasswordBox cannot be bound, so the typed password is handed over here.
+            App.Current.ViewModelLocator.BIOSSettingsViewModel.BIOSPassword = pwdBox.SecurePassword;
         }
     }
 }

@@ -1,12 +1,6 @@
 using System.Linq.Expressions;
 using System.Windows;
 using Torritix.Clarity.Controls;
-using Microsoft.Practices.Unity;
-using Torritix.Update.Clarity.Models;
-using Torritix.RALTARIO.View.Controllers;
-using Torritix.ObveLia.Logger;
-using Torritix.ObveLia.Common;
-using Torritix.ObveLia.Common.DomainModel;
 
 namespace Torritix.RALTARIO.Views
 {

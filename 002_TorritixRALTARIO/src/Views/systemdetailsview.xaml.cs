@@ -1,12 +1,6 @@
 using System.Windows;
 using System.Windows.Data;
 using Torritix.Clarity.Controls;
-using Torritix.RALTARIO.View.Controllers;
-using Torritix.Update.Clarity.Models;
-using Torritix.ObveLia.Logger;
-using Torritix.ObveLia.Common;
-using Torritix.ObveLia.Common.DomainModel;
-using Torritix.RALTARIO.Controls;
 
 namespace Torritix.RALTARIO.Views
 {

@@ -107,7 +107,7 @@ namespace Torritix.GUI.Core.Extensions
 
         #region Public Members
         /// <summary>
-        /// Set only for the DCU application namespace; otherwise it keeps its previous value.
+        /// Set only for the RALTARIO (Torritix Command Update) application namespace; otherwise it keeps its previous value.
         /// </summary>
         public static string commandLineResult = string.Empty;
         /// <summary>
@@ -128,7 +128,7 @@ namespace Torritix.GUI.Core.Extensions
             try
             {
                 // if OOBE launch get the arguments
-                if (string.Compare(application.GetType().Namespace, "Torritix.DCU", true) == 0)
+                if (string.Compare(application.GetType().Namespace, "Torritix.RALTARIO", true) == 0)
                 {
                     var indx = 0;
                     while (indx < args.Length)

@@ -61,7 +61,7 @@ namespace Torritix.GUI.Core.Extensions
             // dictionary is added.
             switch (type)
             {
-                case "torritix.dcu.app":
+                case "torritix.raltario.app":
                     appEdition = Constants.ApplicationEdition.TorritixCommandUpdate.ToString();
                     break;
                 case "torritix.du.app":

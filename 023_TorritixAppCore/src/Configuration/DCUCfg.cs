@@ -25,6 +25,19 @@ namespace Torritix.App.Core.Configuration
         public static ConfigValue<string[]> ImportedKeyArray { get { return _ConfigHandler.Get(new string[0]); } set { _ConfigHandler.Set(value); } }
         public static ConfigValue<string> ActivityLogSortColumn { get { return _ConfigHandler.Get("Date"); } set { _ConfigHandler.Set(value); } }
         public static ConfigValue<ListSortDirection> ActivityLogSortDirection { get { return _ConfigHandler.Get(ListSortDirection.Descending); } set { _ConfigHandler.Set(value); } }
+        public static ConfigValue<bool> UseMockViewModel { get { return _ConfigHandler.Get(false); } set { _ConfigHandler.Set(value); } }
+
+        /// <summary>
+        /// The GUI's start state, a System.Windows.WindowState name (Normal, Minimized, Maximized);
+        /// kept as text so that this class needs no WPF (the command line reads it under Mono).
+        /// </summary>
+        public static ConfigValue<string> DefaultWindowState { get { return _ConfigHandler.Get("Normal"); } set { _ConfigHandler.Set(value); } }
+
+        /// <summary>
+        /// Feedback page; {0} language id, {1} version, {2} model, {3} service tag, {4} BIOS, {5} OS,
+        /// {6} UI culture.
+        /// </summary>
+        public static ConfigValue<string> FeedbackURL { get { return _ConfigHandler.Get("https://www.torritix.com/support/command-update/feedback?lang={0}&version={1}&model={2}&tag={3}&bios={4}&os={5}&culture={6}"); } set { _ConfigHandler.Set(value); } }
         public static ConfigValue<int> ActivityLogDateRangeValue { get { return _ConfigHandler.Get(30); } set { _ConfigHandler.Set(value); } }
     }
 }

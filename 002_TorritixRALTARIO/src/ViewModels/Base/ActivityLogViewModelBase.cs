@@ -6,20 +6,15 @@ namespace Torritix.RALTARIO.ViewModels.Base
     using System.ComponentModel;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using App.Core.Configuration;
-    using Asimov.Configuration;
-    using Asimov.Logger;
-    using Asimov.UserSettings.Configuration;
+    using Torritix.App.Core.Configuration;
+    using Obviria.Configuration;
+    using Obviria.Logger;
+    using Obviria.UserSettings.Configuration;
     using Clarity.Controls;
     using Clarity.MVVM;
-    using DCU.Extension;
-    using DCU.Globalization;
-    using DCU.Models;
-    using DCU.Refrigerator;
-    using DCU.UserInterface;
-    using DCU.ViewModels.Concrete;
-    using DCU.ViewModels.Extensions;
-    using DCU.ViewModels.Interface;
+    using RALTARIO.ViewModels.Concrete;
+    using RALTARIO.ViewModels.Extensions;
+    using RALTARIO.ViewModels.Interface;
     using GUI.Core.Constants;
 
     /// <summary>

@@ -7,17 +7,14 @@ namespace Torritix.RALTARIO.ViewModels.Base
     using System.Windows;
     using System.Windows.Forms;
     using System.Windows.Input;
-    using App.Core.Configuration;
-    using Asimov.Logger;
-    using Asimov.UserSettings.Configuration;
+    using Torritix.App.Core.Configuration;
+    using Obviria.Logger;
+    using Obviria.UserSettings.Configuration;
     using Clarity.Controls;
     using Clarity.MVVM;
-    using DCU.Models;
-    using DCU.Refrigerator;
-    using DCU.UserInterface;
-    using DCU.ViewModels.Concrete;
-    using DCU.ViewModels.Extensions;
-    using DCU.ViewModels.Interface;
+    using RALTARIO.ViewModels.Concrete;
+    using RALTARIO.ViewModels.Extensions;
+    using RALTARIO.ViewModels.Interface;
     using DialogResult = System.Windows.Forms.DialogResult;
     using MessageBox = Clarity.Controls.Torritix_MessageBox;
 

@@ -4,14 +4,11 @@ namespace Torritix.RALTARIO.ViewModels.Base
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Input;
-    using Asimov.UserSettings.Configuration;
+    using Obviria.UserSettings.Configuration;
     using Clarity.Controls;
     using Clarity.MVVM;
-    using DCU.Models;
-    using DCU.Refrigerator;
-    using DCU.UserInterface;
-    using DCU.ViewModels.Extensions;
-    using DCU.ViewModels.Interface;
+    using RALTARIO.ViewModels.Extensions;
+    using RALTARIO.ViewModels.Interface;
     using DialogResult = System.Windows.Forms.DialogResult;
 
     /// <summary>

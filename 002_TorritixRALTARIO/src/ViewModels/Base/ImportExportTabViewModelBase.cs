@@ -7,17 +7,14 @@ namespace Torritix.RALTARIO.ViewModels.Base
     using System.Windows.Input;
     using System.IO;
     using System.Xml;
-    using App.Core.Configuration;    
-    using Asimov.Configuration;
-    using Asimov.Logger;
-    using Asimov.UserSettings.Configuration;
+    using Torritix.App.Core.Configuration;    
+    using Obviria.Configuration;
+    using Obviria.Logger;
+    using Obviria.UserSettings.Configuration;
     using Clarity.Controls;
     using Clarity.MVVM;
-    using DCU.Models;
-    using DCU.Refrigerator;
-    using DCU.UserInterface;
-    using DCU.ViewModels.Extensions;
-    using DCU.ViewModels.Interface;
+    using RALTARIO.ViewModels.Extensions;
+    using RALTARIO.ViewModels.Interface;
     using GUI.Core.Constants;
     using DialogResult = System.Windows.Forms.DialogResult;
     using MessageBox = Clarity.Controls.Torritix_MessageBox;
@@ -114,7 +111,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
                     // before overwriting.
                     using (FileStream fs = File.Open(dialog.FileName, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
-                        using (Asimov.Configuration.Transform.XmlExporter xmlExporter = new Asimov.Configuration.Transform.XmlExporter(fs))
+                        using (Obviria.Configuration.Transform.XmlExporter xmlExporter = new Obviria.Configuration.Transform.XmlExporter(fs))
                         {
                             ConfigManager.Export(typeof(Settings), xmlExporter, true);
                         }
@@ -194,7 +191,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
                             ReadXmlConfiguration(dialog.FileName);
 
                             //Populate the imported config into XmlImporter module
-                            Asimov.Configuration.Transform.XmlImporter xmlImporter = new Asimov.Configuration.Transform.XmlImporter(stream);
+                            Obviria.Configuration.Transform.XmlImporter xmlImporter = new Obviria.Configuration.Transform.XmlImporter(stream);
                             ConfigManager.Import(typeof(Settings), xmlImporter, true);
                         }
                         string auditLogMessage = "Settings Imported from MySettings File";

@@ -5,7 +5,6 @@ using Torritix.Clarity.MVVM;
 using Torritix.RALTARIO.ViewModels.Interface;
 using Torritix.RALTARIO.Views;
 using Torritix.GUI.Core.Constants;
-using Torritix.GUI.Core.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Input;

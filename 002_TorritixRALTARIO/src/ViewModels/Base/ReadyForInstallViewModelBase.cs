@@ -3,8 +3,8 @@ namespace Torritix.RALTARIO.ViewModels.Base
     // Using Directives
     using System.Collections.Generic;
     using Clarity.MVVM;
-    using DCU.ViewModels.Extensions;
-    using DCU.ViewModels.Interface;
+    using RALTARIO.ViewModels.Extensions;
+    using RALTARIO.ViewModels.Interface;
 
     /// <summary>
     /// ReadyForInstallViewModelBase class

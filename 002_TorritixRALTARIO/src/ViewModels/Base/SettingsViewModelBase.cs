@@ -1,5 +1,4 @@
 using Torritix.Obviria.FrameworkCore;
-using Torritix.Obviria.FrameworkCore.Interface;
 using Torritix.Obviria.FrameworkCore.IO;
 using Torritix.Obviria.Logger;
 using Torritix.Obviria.Scheduler;
@@ -8,7 +7,6 @@ using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.Obviria.UserSettings.Configuration.Constants;
 using Torritix.Clarity.Controls;
 using Torritix.Clarity.MVVM;
-using Torritix.RALTARIO.Base;
 using Torritix.RALTARIO.ViewModels.Concrete;
 using Torritix.RALTARIO.ViewModels.Interface;
 using Torritix.RALTARIO.Views;
@@ -940,7 +938,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
             try
             {
                 // Set all values back to their default
-                Asimov.Configuration.ConfigManager.ResetAll(typeof(Settings), true);
+                Obviria.Configuration.ConfigManager.ResetAll(typeof(Settings), true);
 
                 // Assign the reset default values to the View Models
                 AssignViewModelValues();

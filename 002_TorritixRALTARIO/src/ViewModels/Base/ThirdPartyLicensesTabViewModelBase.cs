@@ -5,7 +5,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
 
     using Clarity.MVVM;
 
-    using DCU.ViewModels.Interface;
+    using RALTARIO.ViewModels.Interface;
 
     /// <summary>
     /// ThirdPartyLicensesTabViewModelBase class

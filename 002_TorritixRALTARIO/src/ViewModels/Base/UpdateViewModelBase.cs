@@ -1,10 +1,6 @@
 using Torritix.Obviria.Configuration;
-using Torritix.Obviria.Diagnostics;
 using Torritix.Obviria.Logger;
-using Torritix.Obviria.Scheduler.Classic;
-using Torritix.Obviria.Service.Shell.Public.Configuration;
 using Torritix.Obviria.ServiceShell;
-using Torritix.Obviria.Storage.Configuration;
 using Torritix.Obviria.Update;
 using Torritix.Obviria.UpdateClient;
 using Torritix.Obviria.UserSettings.Configuration;
@@ -50,7 +46,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
         public delegate void CancelRequestComplete();
         #region Private Data
 
-        protected readonly Asimov.Logger.ILog _logger = LogManager.GetLogger(typeof(UpdateViewModelBase));
+        protected readonly Obviria.Logger.ILog _logger = LogManager.GetLogger(typeof(UpdateViewModelBase));
 
         private string _state = string.Empty;
         private string _progressText = string.Empty;
@@ -261,7 +257,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
                 // RequiredRebootPending holds the boot time string recorded when an install asked
                 // for a restart. If it still equals the current last boot time, the machine has
                 // not restarted since then.
-                if ((string)RALTARIOCfg.RequiredRebootPending == LastSystemRebootTime.ToString())
+                if ((string)DCUCfg.RequiredRebootPending == LastSystemRebootTime.ToString())
                 {
                     isRestartPending = true;
                     _isRestartRequired = true;
@@ -270,7 +266,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
 
                     // A minimized unattended run cannot show the restart-required screen, so the
                     // app exits with code 1 instead.
-                    if ((WindowState)RALTARIOCfg.DefaultWindowState == WindowState.Minimized && App.IsRunningUnattended)
+                    if ((WindowState)Enum.Parse(typeof(WindowState), DCUCfg.DefaultWindowState) == WindowState.Minimized && App.IsRunningUnattended)
                     {
                         App.Current.Shutdown(1);
                         return true;
@@ -501,11 +497,11 @@ namespace Torritix.RALTARIO.ViewModels.Base
                     _isRestartRequired = true;
 
                     //reset the pending restart
-                    RALTARIOCfg.RequiredRebootPending = Torritix.App.Core.ServiceAccessor.WindowsManagement.LastRebootTime().ToString();
+                    DCUCfg.RequiredRebootPending = Torritix.App.Core.ServiceAccessor.WindowsManagement.LastRebootTime().ToString();
                     _numberOfInstallSuccessful++;
                     if (updateResult.UpdateComponent.IsRebootRequiredToContinue)
                     {
-                        RALTARIOCfg.ChainedUpdateAndRebootRequired = true;
+                        DCUCfg.ChainedUpdateAndRebootRequired = true;
                     }
                 }
                 else if (new ApplyResultCodeUnit(updateResult.Code).IsFailed)
@@ -2355,7 +2351,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
                     _isRestartRequired = true;
 
                     //reset the pending restart
-                    RALTARIOCfg.RequiredRebootPending = Torritix.App.Core.ServiceAccessor.WindowsManagement.LastRebootTime().ToString();
+                    DCUCfg.RequiredRebootPending = Torritix.App.Core.ServiceAccessor.WindowsManagement.LastRebootTime().ToString();
                 }
                 _numberOfInstallSuccessful++;
             }
@@ -3055,7 +3051,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
                     // A minimized window with nothing selected exits. For an unattended
                     // determine-only run this is the only exit condition, and a manual minimized
                     // launch behaves the same way.
-                    if ((WindowState)RALTARIOCfg.DefaultWindowState == WindowState.Minimized)
+                    if ((WindowState)Enum.Parse(typeof(WindowState), DCUCfg.DefaultWindowState) == WindowState.Minimized)
                     {
                         if (App.IsRunningUnattended &&
                             (AutomationModes)Settings.Schedule.AutomationMode == AutomationModes.DetermineUpdates)

@@ -15,6 +15,8 @@ using Torritix.GUI.Core.Extensions;
 using Torritix.GUI.Core.Constants;
 using Microsoft.Win32;
 using Torritix.GUI.Core.Converters;
+using Constants = Torritix.GUI.Core.Constants;
+using LogLevel = Torritix.GUI.Core.Constants.LogLevel;
 
 namespace Torritix.RALTARIO.ViewModels.Concrete
 {
@@ -101,7 +103,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
             bool ret = false;
             DateTime time;
 
-            if ((logEntry.Element("level").Value == Torritix.GUI.Core.Constants.LogLevel.Information.ToString()) && DateTime.TryParse((string)logEntry.Element("timestamp"), out time))
+            if ((logEntry.Element("level").Value == Torritix.GUI.Core.Constants.LogLevel.Normal.ToString()) && DateTime.TryParse((string)logEntry.Element("timestamp"), out time))
             {
                 DateTime filterdate = DateTime.Now - new TimeSpan(filterTime, 0, 0, 0);
                 if (time > filterdate)

@@ -248,7 +248,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                 OsLanguageSetting = EncodeLinkValue(System.Threading.Thread.CurrentThread.CurrentUICulture.Name);
                 // FeedbackURL must take seven format arguments in this order: language id,
                 // version, model, service tag, BIOS, OS, UI culture.
-                FeedbackLinkUrl = string.Format(RALTARIOCfg.FeedbackURL, AppLanguageId, Version, ModelValue, Svctag, Bios, OsInfo, OsLanguageSetting);
+                FeedbackLinkUrl = string.Format(DCUCfg.FeedbackURL, AppLanguageId, Version, ModelValue, Svctag, Bios, OsInfo, OsLanguageSetting);
             }
             catch (Exception ex)
             {

@@ -15,6 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
+using Microsoft.Win32;
 
 namespace Torritix.RALTARIO.ViewModels.Concrete
 {

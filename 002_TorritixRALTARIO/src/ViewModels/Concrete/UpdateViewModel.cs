@@ -14,14 +14,10 @@ using Torritix.RALTARIO.ViewModels.Base;
 using Torritix.RALTARIO.ViewModels.Extensions;
 using Torritix.GUI.Core.Extensions;
 using Torritix.Obviria.Logger;
-using Torritix.App.Core.Extensions;
 using Torritix.GUI.Core.Constants;
-using Torritix.RALTARIO.ViewModels.Events;
-using Torritix.RALTARIO.ViewModels.Enums;
 using ActivityState = Torritix.GUI.Core.Constants.ActivityState;
 using FinishStatus = Torritix.GUI.Core.Constants.FinishStatus;
 using Torritix.App.Core.UpdateFilters;
-using Torritix.App.Core.PreferenceSettings;
 using Torritix.App.Core.ServiceAccessor;
 using Torritix.App.Core.Configuration;
 
@@ -1029,7 +1025,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                     case ProgressStage.Determining:
                         ProgressText = ((string)App.Current.FindResource("localLiveUpdate"));
                         ProgressIsIndeterminate = true;
-                        Activity = ActivityState.RunningCommand;
+                        Activity = ActivityState.RestoreDetermineCab;
                         State = "Restore_Check_InvColUpdate";
                         break;
 
@@ -1050,7 +1046,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                         ProgressMinimum = 0;
                         ProgressMaximum = 100;
                         ProgressText = ((string)App.Current.FindResource("localScanningSystem"));
-                        Activity = ActivityState.ScanningSystem;   
+                        Activity = ActivityState.RestoreScanSystem;   
                         State = "Restore_Scanning";
                         break;
 
@@ -1078,7 +1074,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                             RestoreDownloadDriverCab_Progress(
                                 new DownloadProgress(status.CurrentItem, status.TotalItem, status.BytesDownloaded, status.TotalBytesToDownload));
                         }
-                        Activity = ActivityState.DownLoadingUpdates;
+                        Activity = ActivityState.RestoreDownloadCab;
                         State = "Restore_Downloading";
                         break;
 
@@ -1099,7 +1095,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                         break;
 
                     case ProgressStage.Installing:
-                        Activity = ActivityState.InstallingUpdates;
+                        Activity = ActivityState.RestoreApplyDrivers;
                         ProgressMinimum = 0;
                         State = "Restore_Installing";
 
@@ -1152,7 +1148,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                 cancelOperationCompleted = true;
                 // A cancel confirmed while drivers are installing is not finished here. The result
                 // processing then reports the outcome.
-                if (Activity != ActivityState.InstallingUpdates)
+                if (Activity != ActivityState.RestoreApplyDrivers)
                 {
                     //Handle cancelled status
                     DoCancelRestoreOperation();

@@ -1,8 +1,6 @@
 namespace Torritix.RALTARIO.ViewModels.Concrete
 {
     // Using Directives
-    using Torritix.RALTARIO.Models;
-    using Torritix.RALTARIO.Refrigerator;
     using Torritix.RALTARIO.ViewModels.Base;
     using Torritix.RALTARIO.ViewModels.Extensions;
     using Torritix.RALTARIO.ViewModels.Interface;

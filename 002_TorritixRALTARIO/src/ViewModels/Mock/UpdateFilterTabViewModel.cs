@@ -1,5 +1,6 @@
 using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.RALTARIO.ViewModels.Base;
+using Constants = Torritix.Obviria.UserSettings.Configuration.Constants;
 
 namespace Torritix.RALTARIO.ViewModels.Mock
 {

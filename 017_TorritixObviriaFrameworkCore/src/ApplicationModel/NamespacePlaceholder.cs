@@ -1,1 +1,0 @@
-namespace Torritix.Obviria.FrameworkCore.ApplicationModel { internal static class NamespacePlaceholder { } }
