@@ -15,11 +15,12 @@ namespace Torritix.Obviria.Update.Operations
     }
 
     /// <summary>
-    /// The scheduler's event ids for the service's own operations.
+    /// The scheduler's event ids for the service's own operations; apart from the clients' scheduled
+    /// update event (1), since the scheduler keys its events by id alone.
     /// </summary>
     internal static class ScheduledOperationType
     {
-        public const int Reboot = 1;
-        public const int InstallUpdates = 2;
+        public const int Reboot = 100;
+        public const int InstallUpdates = 101;
     }
 }

@@ -46,8 +46,8 @@ namespace Torritix.Obviria.ScheduledOperations
         /// <summary>
         /// The service's own one-time events (013 ScheduledOperationType).
         /// </summary>
-        private const int REBOOT_EVENT_ID = 1;
-        private const int INSTALL_UPDATES_EVENT_ID = 2;
+        private const int REBOOT_EVENT_ID = 100;
+        private const int INSTALL_UPDATES_EVENT_ID = 101;
 
         private static readonly ILog _Logger = LogManager.GetLogger(typeof(ScheduledOperationsService));
 

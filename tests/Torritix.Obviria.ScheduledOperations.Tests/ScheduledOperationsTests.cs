@@ -18,8 +18,8 @@ namespace Torritix.Obviria.ScheduledOperations.Tests
         [InlineData(CLI, 1, AutomationModes.DetermineUpdates, ScheduledAction.Scan)]
         [InlineData(CLI, 1, AutomationModes.Download, ScheduledAction.Download)]
         [InlineData(CLI, 1, AutomationModes.Apply, ScheduledAction.Apply)]
-        [InlineData(SERVICE, 1, AutomationModes.Apply, ScheduledAction.Reboot)]
-        [InlineData(SERVICE, 2, AutomationModes.Apply, ScheduledAction.InstallPendingUpdates)]
+        [InlineData(SERVICE, 100, AutomationModes.Apply, ScheduledAction.Reboot)]
+        [InlineData(SERVICE, 101, AutomationModes.Apply, ScheduledAction.InstallPendingUpdates)]
         [InlineData(CLI, 2, AutomationModes.Apply, ScheduledAction.None)]
         public void AnExpiredEventLeadsToTheRunItWasRegisteredFor(string appID, int eventID, AutomationModes mode, ScheduledAction action)
         {
@@ -41,7 +41,7 @@ namespace Torritix.Obviria.ScheduledOperations.Tests
         {
             using (var scheduler = Scheduler.Scheduler.GetScheduler(ServiceCfg.UpdateScheduler.SchedulerStorageFullPath))
             {
-                scheduler.RegisterOneTimeEvent(ClientApplicationInfo.GetAppInfo().Name, 1, DateTime.Now.AddSeconds(1));
+                scheduler.RegisterOneTimeEvent(ClientApplicationInfo.GetAppInfo().Name, 100, DateTime.Now.AddSeconds(1));
             }
             // The scheduler fires the events that expired while it was stopped a second after it starts.
             _Service.Restart();
