@@ -28,17 +28,6 @@ namespace Torritix.Obviria.Transfer
         private long _TotalBytesToTransfer = -1;
         private DateTime _LastProgress;
 
-        /// <summary>
-        /// Mono's HttpWebRequest waits for thread pool work of its own (ServicePointScheduler);
-        /// in the service, whose WCF listeners hold pool threads in blocking waits, the pool does
-        /// not grow while clients keep it busy, and a download waits forever.
-        /// </summary>
-        static FileTransferOperation()
-        {
-            ThreadPool.GetMinThreads(out int workerThreads, out int completionPortThreads);
-            ThreadPool.SetMinThreads(Math.Max(workerThreads, 64), completionPortThreads);
-        }
-
         public FileTransferOperation(Uri remote, string localPath, ICredentials serverCredentials)
         {
             _Remote = remote;

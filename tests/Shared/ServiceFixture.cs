@@ -113,13 +113,19 @@ namespace Torritix.Tests.Shared
         {
             var startInfo = new ProcessStartInfo("mono-service", $"-l:{_LockFile} -d:{ServiceDirectory} Torritix.Obviria.ServiceShell.exe") { UseShellExecute = false };
             startInfo.EnvironmentVariables["MONO_PATH"] = ServiceDirectory;
+            startInfo.EnvironmentVariables["MONO_THREADS_PER_CPU"] = "32"; // as the README says
             Process.Start(startInfo).WaitForExit();
             for (int attempt = 0; ; attempt++)
             {
                 try
                 {
-                    SystemManufacturer.GetSystemManufacturerViaService();
-                    return;
+                    // The lock file is mono-service's own: the service that answers is this one.
+                    if (File.Exists(_LockFile))
+                    {
+                        SystemManufacturer.GetSystemManufacturerViaService();
+                        return;
+                    }
+                    throw new FileNotFoundException(_LockFile);
                 }
                 catch (Exception) when (attempt < 60)
                 {
@@ -129,13 +135,15 @@ namespace Torritix.Tests.Shared
         }
 
         /// <summary>
-        /// Process.WaitForExit returns at once on Mono for a process that is not a child.
+        /// Process.WaitForExit and HasExited are not reliable on Mono for a process that is not a
+        /// child: the service is gone when its /proc entry is.
         /// </summary>
         private void Stop()
         {
             Process service = Process.GetProcessById(int.Parse(File.ReadAllText(_LockFile).Trim()));
             Process.Start("kill", service.Id.ToString()).WaitForExit();
-            SpinWait.SpinUntil(() => service.HasExited, 30000);
+            SpinWait.SpinUntil(() => !System.IO.Directory.Exists($"/proc/{service.Id}"), 30000);
+            File.Delete(_LockFile);
         }
     }
 }
