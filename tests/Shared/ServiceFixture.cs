@@ -8,6 +8,9 @@ using System.Xml.Linq;
 using Torritix.Obviria.ServiceShell.Configuration;
 using Torritix.Stubs.Device;
 
+// The test classes of an assembly that start the service run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Torritix.Tests.Shared
 {
     /// <summary>
