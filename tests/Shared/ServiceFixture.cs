@@ -23,6 +23,12 @@ namespace Torritix.Tests.Shared
         public static readonly string BinDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
         private static readonly string ServiceDirectory = Path.Combine(BinDirectory, "Torritix.Obviria.ServiceShell");
 
+        /// <summary>
+        /// Mono reads MONO_REGISTRY_PATH once per process: the test process and the services it
+        /// starts share one registry, which each fixture clears of the service's keys.
+        /// </summary>
+        private static readonly string RegistryDirectory = Path.Combine(Path.GetTempPath(), "Torritix.Tests", "registry-" + Guid.NewGuid().ToString("N"));
+
         private readonly string _LockFile;
         private readonly FileStream _MachineLock;
 
@@ -45,9 +51,12 @@ namespace Torritix.Tests.Shared
             _LockFile = Path.Combine(Directory, "TorritixClientManagementService.lock");
             Environment.SetEnvironmentVariable("TORRITIX_SERVICE_LOCK_DIR", Directory);
             Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, MachineFile);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Directory, "registry"));
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryDirectory);
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\TORRITIX\UpdateService", false);
             ConfigureConfiguration.Default();
-            // A scheduler store of its own, so the service runs no event of the machine's store.
+            // Data and a scheduler store of its own: the service offers again what another
+            // service installed and runs no event of the machine's store.
+            ServiceCfg.ApplicationData.FullPath = Path.Combine(Directory, "UpdateService");
             ServiceCfg.UpdateScheduler.SchedulerStorageFullPath = Path.Combine(Directory, "Scheduler.xml");
             Start();
         }

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Torritix.Obviria.ServiceShell.Configuration;
 using Torritix.Tests.Shared;
 using Xunit;
 
@@ -20,9 +19,6 @@ namespace Torritix.RALTARIO.CLI.Tests
         public ApplyTests(ServiceFixture service)
         {
             _Service = service;
-            // The service's data (the updates it installed, which are not offered again) of its own.
-            ServiceCfg.ApplicationData.FullPath = Path.Combine(_Service.Directory, "UpdateService");
-            _Service.Restart();
             _Catalog = Path.Combine(_Service.Directory, "CatalogPC.xml");
             XDocument catalog = XDocument.Load(Path.Combine(ServiceFixture.BinDirectory, "catalog", "CatalogPC.xml"));
             catalog.Root.SetAttributeValue("baseLocation", Path.Combine(ServiceFixture.BinDirectory, "catalog"));

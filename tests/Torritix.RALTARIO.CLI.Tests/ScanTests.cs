@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Xml.Linq;
 using Torritix.Obviria.Configuration;
 using Torritix.Obviria.Configuration.Selector;
-using Torritix.Obviria.ServiceShell.Configuration;
 using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.Tests.Shared;
 using Xunit;
@@ -29,13 +28,6 @@ namespace Torritix.RALTARIO.CLI.Tests
         public ScanTests(ServiceFixture service)
         {
             _Service = service;
-            // The service's data of its own: updates installed on this machine are not offered again.
-            string data = Path.Combine(_Service.Directory, "UpdateService");
-            if ((string)ServiceCfg.ApplicationData.FullPath != data)
-            {
-                ServiceCfg.ApplicationData.FullPath = data;
-                _Service.Restart();
-            }
             ConfigManager.Configure(typeof(Settings), new FirstReadLastWriteSelector(SettingsStorage.RemoteSettingsRegistryStorage), true);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
