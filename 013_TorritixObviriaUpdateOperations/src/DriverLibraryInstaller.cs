@@ -147,7 +147,8 @@ namespace Torritix.Obviria.Update.Operations
             {
                 if (string.IsNullOrEmpty(_pnpUtilPath))
                 {
-                    string tentativePath = Path.Combine(Environment.SystemDirectory, PNP_UTIL_EXE);
+                    // Off Windows there is no system folder: pnputil's stand-in sits in the service's.
+                    string tentativePath = Path.Combine(Environment.OSVersion.Platform == PlatformID.Win32NT ? Environment.SystemDirectory : (string)ServiceCfg.InstallPath, PNP_UTIL_EXE);
                     if (File.Exists(tentativePath))
                     {
                         _pnpUtilPath = tentativePath;

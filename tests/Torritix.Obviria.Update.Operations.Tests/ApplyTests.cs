@@ -16,13 +16,42 @@ using Xunit;
 namespace Torritix.Obviria.Update.Operations.Tests
 {
     /// <summary>
+    /// A test on a simulated machine and in a folder of its own.
+    /// </summary>
+    public abstract class SimulatedMachineTest : IDisposable
+    {
+        protected readonly string _Directory = Path.Combine(Path.GetTempPath(), "Torritix.ApplyTests", Guid.NewGuid().ToString("N"));
+        protected readonly string _Machine;
+
+        protected SimulatedMachineTest()
+        {
+            Directory.CreateDirectory(_Directory);
+            _Machine = Path.Combine(_Directory, "Machine.xml");
+            File.Copy(typeof(SimulatedDevice).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(attribute => attribute.Key == "MachineFile").Value, _Machine);
+            Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, _Machine);
+            ServiceCfg.ApplicationData.FullPath = _Directory;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, null);
+            Directory.Delete(_Directory, true);
+        }
+
+        protected void SetMachine(string element, string attribute, string value)
+        {
+            XDocument machine = XDocument.Load(_Machine);
+            machine.Root.Elements(element).First().SetAttributeValue(attribute, value);
+            machine.Save(_Machine);
+        }
+    }
+
+    /// <summary>
     /// UpdateOperation.Apply on a simulated machine of its own, with packages that are shell
     /// scripts: each notes its release ID in ran.txt and exits with its code.
     /// </summary>
-    public class ApplyTests : IDisposable
+    public class ApplyTests : SimulatedMachineTest
     {
-        private readonly string _Directory = Path.Combine(Path.GetTempPath(), "Torritix.ApplyTests", Guid.NewGuid().ToString("N"));
-        private readonly string _Machine;
 
         private sealed class Applier : UpdateOperation
         {
@@ -48,21 +77,6 @@ namespace Torritix.Obviria.Update.Operations.Tests
             }
 
             protected override OperationResult Main(CancellationToken cancellationToken) => new ApplyOperationResult(true);
-        }
-
-        public ApplyTests()
-        {
-            Directory.CreateDirectory(_Directory);
-            _Machine = Path.Combine(_Directory, "Machine.xml");
-            File.Copy(typeof(SimulatedDevice).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(attribute => attribute.Key == "MachineFile").Value, _Machine);
-            Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, _Machine);
-            ServiceCfg.ApplicationData.FullPath = _Directory;
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(SimulatedDevice.FileVariable, null);
-            Directory.Delete(_Directory, true);
         }
 
         [Fact]
@@ -144,13 +158,6 @@ namespace Torritix.Obviria.Update.Operations.Tests
             SetMachine("Win32_OperatingSystem", "LastBootUpTime", "20991231235959.000000+000");
 
             Assert.False(container.IsRebootRequired);
-        }
-
-        private void SetMachine(string element, string attribute, string value)
-        {
-            XDocument machine = XDocument.Load(_Machine);
-            machine.Root.Elements(element).First().SetAttributeValue(attribute, value);
-            machine.Save(_Machine);
         }
 
         private static UpdateComponentDownloadResult Downloaded(TorritixUpdatePackageInfo package)

@@ -1,0 +1,33 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Torritix.Tests.Shared;
+using Xunit;
+
+namespace Torritix.RALTARIO.CLI.Tests
+{
+    /// <summary>
+    /// /driverInstall restores the drivers of the stub driver library (bin/driverlibrary,
+    /// stubs/driverlibrary) on the simulated machine.
+    /// </summary>
+    public class DriverInstallTests : IClassFixture<ServiceFixture>
+    {
+        private const string CLI = "Torritix.RALTARIO.CLI/Torritix.RALTARIO.CLI.exe";
+        private readonly ServiceFixture _Service;
+
+        public DriverInstallTests(ServiceFixture service)
+        {
+            _Service = service;
+        }
+
+        [Fact]
+        public void TheLibraryOfTheModelInstallsItsDrivers()
+        {
+            var (exitCode, output) = _Service.Run(CLI, $"/driverInstall -driverLibraryLocation={Path.Combine(ServiceFixture.BinDirectory, "driverlibrary", "DriverLibrary_7440.cab")}");
+            Assert.True(exitCode == 1, output); // the chipset driver installs all: a reboot is needed
+            Assert.Contains("4 of 4 successfully installed.", output);
+            XElement devices = XDocument.Load(_Service.MachineFile).Root.Element("Devices");
+            Assert.Equal("31.0.101.5592", (string)devices.Elements().Single(device => (string)device.Attribute("componentID") == "104151").Attribute("version"));
+        }
+    }
+}
