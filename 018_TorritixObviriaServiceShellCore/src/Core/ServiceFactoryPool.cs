@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Threading.Tasks;
 
 namespace Torritix.Obviria.ServiceShell.Core
 {
@@ -42,9 +45,9 @@ namespace Torritix.Obviria.ServiceShell.Core
             {
                 BindingEndpoint containerEndpoint = BindingEndpointFactory.Create("ModuleContainer", null, null);
                 ServiceFactoryDescriptor descriptor;
-                using (var containerFactory = new ChannelFactory<IModuleContainer>(containerEndpoint.Binding, new EndpointAddress(containerEndpoint.EndpointAddress)))
+                using (Open(containerEndpoint.Binding, containerEndpoint.EndpointAddress.ToString(), out IModuleContainer container))
                 {
-                    descriptor = containerFactory.CreateChannel().Request(_ModuleName);
+                    descriptor = container.Request(_ModuleName);
                 }
 
                 if (descriptor == null || !descriptor.TypeToEndpointMap.TryGetValue(typeof(T).FullName, out string address))
@@ -52,10 +55,38 @@ namespace Torritix.Obviria.ServiceShell.Core
                     throw new EndpointNotFoundException($"'{_ModuleName}' module does not serve '{typeof(T).FullName}'");
                 }
 
-                var factory = new ChannelFactory<T>(containerEndpoint.Binding, new EndpointAddress(address));
-                MessageInspectorBehavior.AddServiceKnownTypes(factory.Endpoint.Contract);
-                service = factory.CreateChannel();
-                return new Channel(factory, (ICommunicationObject)service);
+                return Open(containerEndpoint.Binding, address, out service);
+            }
+
+            /// <summary>
+            /// Opens a channel to contract T at the address. Mono's NetTcp listener can miss a
+            /// connection that comes while it starts waiting for the next one: the connection is
+            /// queued and nothing wakes the listener, so the opening client waits for the answer
+            /// to its preamble forever. The next connection wakes the listener: an open that has
+            /// not ended after a few seconds is aborted (with its factory, which Mono then
+            /// disposes) and made again, until the binding's OpenTimeout.
+            /// </summary>
+            private static Channel Open<T>(Binding binding, string address, out T service)
+            {
+                var elapsed = Stopwatch.StartNew();
+                while (true)
+                {
+                    var factory = new ChannelFactory<T>(binding, new EndpointAddress(address));
+                    MessageInspectorBehavior.AddServiceKnownTypes(factory.Endpoint.Contract);
+                    service = factory.CreateChannel();
+                    var channel = new Channel(factory, (ICommunicationObject)service);
+                    Task open = Task.Run(() => channel.Open());
+                    if (Task.WaitAny(new[] { open }, TimeSpan.FromSeconds(5)) == 0)
+                    {
+                        open.GetAwaiter().GetResult();
+                        return channel;
+                    }
+                    channel.Abort();
+                    if (elapsed.Elapsed > binding.OpenTimeout)
+                    {
+                        throw new TimeoutException($"The channel to {address} did not open");
+                    }
+                }
             }
         }
 
@@ -70,13 +101,23 @@ namespace Torritix.Obviria.ServiceShell.Core
                 _Channel = channel;
             }
 
+            public void Open()
+            {
+                _Channel.Open();
+            }
+
+            public void Abort()
+            {
+                _Channel.Abort();
+                _Factory.Abort();
+            }
+
             public void Dispose()
             {
                 // A faulted channel can only be aborted.
                 if (_Channel.State == CommunicationState.Faulted)
                 {
-                    _Channel.Abort();
-                    _Factory.Abort();
+                    Abort();
                 }
                 else
                 {
