@@ -52,7 +52,6 @@ namespace Torritix.Obviria.Update.Operations.Tests
     /// </summary>
     public class ApplyTests : SimulatedMachineTest
     {
-
         private sealed class Applier : UpdateOperation
         {
             public Applier() : base(new UpdatesApplyRequest(new ApplicationInfo("Test", "1.0"), "Apply", null, false, null), null)
