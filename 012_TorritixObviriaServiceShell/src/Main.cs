@@ -16,7 +16,6 @@ using Torritix.Obviria.ServiceShell.Core;
 using Torritix.Obviria.ServiceShell.Core.Triggers;
 using Torritix.Obviria.ServiceShell.Loader;
 using Torritix.Obviria.ServiceShell.Logger;
-using Torritix.Obviria.ServiceShell.ServiceModel;
 using Torritix.Obviria.Verification;
 using Torritix.Obviria.UserSettings.Configuration;
 

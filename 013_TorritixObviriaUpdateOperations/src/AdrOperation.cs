@@ -5,26 +5,16 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Xml.Serialization;
-using Torritix.Obviria.ApplicationSettings.CommonLibrary;
 using Torritix.Obviria.Configuration;
 using Torritix.Obviria.Interop;
 using Torritix.Obviria.Logger;
 using Torritix.Obviria.ServiceShell.Configuration;
 using Torritix.Obviria.ServiceShell.Logger;
 using Torritix.Obviria.Transfer;
-using Torritix.Obviria.Update.Client;
-using Torritix.Obviria.Update.Operations.Actions;
-using Torritix.Obviria.Update.Proxy;
-using Torritix.Obviria.Update.Reporting;
-using Torritix.Obviria.Update.Steps;
 using Torritix.Obviria.Verification;
 using Torritix.Obviria.Update.XmlModels;
 using Torritix.Obviria.Update.XmlModels.ADR;
-using Torritix.Obviria.Update.XmlModels.Inventory.Components;
-using Torritix.Obviria.Update.XmlModels.LifeCycleController.PreResult;
-using Torritix.Obviria.UpdateTelemetry.Principal;
 using Torritix.Obviria.UserSettings.Configuration;
-using Torritix.UpdatePackage.Util;
 
 namespace Torritix.Obviria.Update.Operations
 {

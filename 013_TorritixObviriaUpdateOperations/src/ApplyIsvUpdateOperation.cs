@@ -5,12 +5,6 @@ using System.Threading;
 using Torritix.Obviria.Logger;
 using Torritix.Obviria.ServiceShell.Logger;
 using Torritix.Obviria.Update.Operations.Domain;
-using Torritix.Obviria.Update.Proxy;
-using Torritix.Obviria.Update.Reporting;
-using Torritix.Obviria.Update.Steps;
-using Torritix.Obviria.Update.XmlModels.Inventory.Components;
-using Torritix.Obviria.Update.XmlModels.LifeCycleController.PreResult;
-using Torritix.Obviria.UpdateTelemetry.Principal;
 
 namespace Torritix.Obviria.Update.Operations
 {

@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Torritix.Obviria.Logger;
 using Torritix.Obviria.Update.Operations.Domain;
-using Torritix.Obviria.Update.Operations.SPI;
-using Torritix.Obviria.Update.SPI;
 using Torritix.Obviria.ServiceShell.Logger;
 using Torritix.Obviria.ServiceShell.Proxy;
 

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Torritix.Obviria.Logger;
 using Torritix.Obviria.Update.Operations.Domain;
-using Torritix.Obviria.Update.Operations.SPI;
 using Serialize.Linq.Nodes;
 using Torritix.Obviria.Update.Plugin;
 using Torritix.Obviria.ServiceShell.Logger;

@@ -117,13 +117,14 @@ namespace Torritix.Obviria.Update.Operations
         }
 
         /// <summary>
-        /// Asks the running operation to stop; nothing happens when none runs.
+        /// Asks the running operation to stop when the named application started it; nothing
+        /// happens when none runs.
         /// </summary>
         public void Cancel(string applicationName)
         {
             lock (_Sync)
             {
-                if (_Current != null && !_Current.IsCompleted)
+                if (_Current != null && !_Current.IsCompleted && _Current.ApplicationName == applicationName)
                 {
                     _Current.Cancel();
                 }

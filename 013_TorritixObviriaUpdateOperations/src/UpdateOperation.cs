@@ -15,8 +15,6 @@ using Torritix.Obviria.FrameworkCore.ApplicationModel;
 using Torritix.Obviria.FrameworkCore.Collections;
 using Torritix.Obviria.FrameworkCore.ObjectExtension;
 using Torritix.Obviria.FrameworkCore.WMI;
-using Torritix.Obviria.FrameworkCore.WMI.CIMv2.Win32;
-using Torritix.Obviria.FrameworkCore.WMI.Management;
 using Torritix.Obviria.Logger;
 using Torritix.Obviria.Scheduler;
 using Torritix.Obviria.ServiceShell;
@@ -25,8 +23,6 @@ using Torritix.Obviria.ServiceShell.Logger;
 using Torritix.Obviria.ServiceShell.Notifications;
 using static Torritix.Obviria.ServiceShell.Notifications.AppNotifications;
 using Torritix.Obviria.ServiceShell.Proxy;
-using Torritix.Obviria.Update.Common;
-using Torritix.Obviria.Update.Common.Tools;
 using Torritix.Obviria.Update.Custom;
 using Torritix.Obviria.Update.Plugin;
 using Torritix.Obviria.UpdateTelemetry.Platinum;
@@ -39,7 +35,6 @@ using Torritix.Obviria.Update.Operations.Domain;
 using Torritix.Obviria.Update.Operations.Domain.Models;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.Common;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer.UpdateObjects;
-using Torritix.Obviria.Update.Operations.Domain.References.Download;
 
 namespace Torritix.Obviria.Update.Operations
 {

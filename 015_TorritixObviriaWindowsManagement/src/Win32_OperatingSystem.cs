@@ -1,6 +1,5 @@
 using Torritix.Obviria.FrameworkCore.WMI;
 using Torritix.Obviria.Logger;
-using Torritix.Obviria.WindowsManagement.Util;
 using System.Linq;
 using System.ServiceModel;
 

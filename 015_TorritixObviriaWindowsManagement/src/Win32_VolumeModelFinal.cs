@@ -4,7 +4,6 @@ using System.Linq;
 using Torritix.Obviria.FrameworkCore.WMI;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using Torritix.Obviria.WindowsManagement.Configuration;
 using System.ServiceModel;
 using LogManager = Torritix.Obviria.Logger.LogManager;
 using ILog = Torritix.Obviria.Logger.ILog;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Torritix.Obviria.ServiceShell.Core;
 using Torritix.Obviria.WindowsManagement.ServiceModel;
 using Manufacturer = Torritix.Obviria.UserSettings.Configuration.Constants.Manufacturer;
@@ -10,9 +9,9 @@ namespace Torritix.Obviria.ServiceShell.Configuration
     public static class SystemManufacturer
     {
         /// <summary>
-        /// The machine's maker as the service reads it (Win32_ComputerSystem.Manufacturer): the
-        /// first Manufacturer name that stands as a word in the maker's text, ignoring case
-        /// ("Torritix Inc." gives Torritix); Unknown when none does.
+        /// The machine's maker as the service reads it (Win32_ComputerSystem.Manufacturer), mapped
+        /// as 011's ComputerSystem.MapManufacturer does: Torritix, then Cyberel, when the maker's
+        /// text contains the name, ignoring case; else Unknown.
         /// </summary>
         public static Manufacturer GetSystemManufacturerViaService()
         {
@@ -21,8 +20,8 @@ namespace Torritix.Obviria.ServiceShell.Configuration
             {
                 maker = computerSystem.Get().Manufacturer ?? string.Empty;
             }
-            return Enum.GetValues(typeof(Manufacturer)).Cast<Manufacturer>()
-                .FirstOrDefault(manufacturer => manufacturer != Manufacturer.Unknown && Regex.IsMatch(maker, $@"\b{manufacturer}\b", RegexOptions.IgnoreCase));
+            return new[] { Manufacturer.Torritix, Manufacturer.Cyberel }
+                .FirstOrDefault(manufacturer => maker.IndexOf(manufacturer.ToString(), StringComparison.InvariantCultureIgnoreCase) >= 0);
         }
     }
 }

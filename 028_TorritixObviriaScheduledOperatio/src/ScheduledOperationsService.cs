@@ -76,16 +76,17 @@ namespace Torritix.Obviria.ScheduledOperations
 
         /// <summary>
         /// The service's own events (ClientApplicationInfo.GetAppInfo) are a reboot or the pending
-        /// installs; a client's event is the update run that the automation mode names.
+        /// installs; a client's event is the update run that the automation mode names, and none
+        /// in manual mode (-scheduleManual leaves the stored event in place).
         /// </summary>
-        public static ScheduledAction GetAction(string appID, int eventID, AutomationModes automationMode)
+        public static ScheduledAction GetAction(string appID, int eventID, ScheduleModeOption scheduleMode, AutomationModes automationMode)
         {
             if (appID == ClientApplicationInfo.GetAppInfo().Name)
             {
                 return eventID == REBOOT_EVENT_ID ? ScheduledAction.Reboot
                     : eventID == INSTALL_UPDATES_EVENT_ID ? ScheduledAction.InstallPendingUpdates : ScheduledAction.None;
             }
-            if (eventID != SCHEDULED_UPDATES_EVENT_ID)
+            if (eventID != SCHEDULED_UPDATES_EVENT_ID || scheduleMode == ScheduleModeOption.Manual)
             {
                 return ScheduledAction.None;
             }
@@ -107,7 +108,7 @@ namespace Torritix.Obviria.ScheduledOperations
         private void Scheduler_EventExpired(object sender, SchedulerEventArg e)
         {
             ApplicationInfo applicationInfo = ClientApplicationInfo.GetAppInfo();
-            ScheduledAction action = GetAction(e.ScheduledEvent.AppID, e.ScheduledEvent.EventID, Settings.Schedule.AutomationMode);
+            ScheduledAction action = GetAction(e.ScheduledEvent.AppID, e.ScheduledEvent.EventID, Settings.Schedule.ScheduleMode, Settings.Schedule.AutomationMode);
             _Logger.ActivityNormal(applicationInfo.Name, $"Scheduled event {e.ScheduledEvent.EventID} of '{e.ScheduledEvent.AppID}' expired: {action}");
             try
             {

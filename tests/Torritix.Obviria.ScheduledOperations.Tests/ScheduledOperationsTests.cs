@@ -23,7 +23,14 @@ namespace Torritix.Obviria.ScheduledOperations.Tests
         [InlineData(CLI, 2, AutomationModes.Apply, ScheduledAction.None)]
         public void AnExpiredEventLeadsToTheRunItWasRegisteredFor(string appID, int eventID, AutomationModes mode, ScheduledAction action)
         {
-            Assert.Equal(action, ScheduledOperationsService.GetAction(appID, eventID, mode));
+            Assert.Equal(action, ScheduledOperationsService.GetAction(appID, eventID, ScheduleModeOption.Weekly, mode));
+        }
+
+        [Fact]
+        public void AClientsEventRunsNothingInManualMode()
+        {
+            Assert.Equal(ScheduledAction.None, ScheduledOperationsService.GetAction(CLI, 1, ScheduleModeOption.Manual, AutomationModes.Apply));
+            Assert.Equal(ScheduledAction.Reboot, ScheduledOperationsService.GetAction(SERVICE, 100, ScheduleModeOption.Manual, AutomationModes.Apply));
         }
     }
 

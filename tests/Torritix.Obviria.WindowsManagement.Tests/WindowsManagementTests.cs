@@ -36,6 +36,7 @@ namespace Torritix.Obviria.WindowsManagement.Tests
         [InlineData("Torritix Inc.", Manufacturer.Torritix)]
         [InlineData("CYBEREL Corp.", Manufacturer.Cyberel)]
         [InlineData("Acme Computers", Manufacturer.Unknown)]
+        [InlineData("OEM Systems", Manufacturer.Unknown)]
         public void TheMakersTextGivesTheManufacturer(string maker, Manufacturer expected)
         {
             _Service.Change(machine => machine.Element("Win32_ComputerSystem").SetAttributeValue("Manufacturer", maker));

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Security;
 using Torritix.Obviria.FrameworkCore.IO;
-using Torritix.Obviria.FrameworkCore.Security.Permissions;
 using Torritix.Obviria.FrameworkCore.Storage;
 using Microsoft.Win32;
 

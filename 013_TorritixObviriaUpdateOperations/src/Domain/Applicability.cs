@@ -8,18 +8,14 @@ using Torritix.Obviria.Logger;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer.UpdateObjects;
 using Torritix.Obviria.FrameworkCore.ApplicationModel;
 using Torritix.Obviria.Update.Custom;
-using Torritix.Obviria.UpdateTelemetry.Principal;
 using Torritix.Obviria.Update.Plugin;
-using Torritix.Obviria.Update.Classic;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.UpdatesAnalyzer;
 using Torritix.Obviria.Transfer;
 using Torritix.Obviria.Update.Operations.Domain.LegacyDCU.Common;
-using Torritix.Obviria.Notifications.Proxy;
 using System.ComponentModel;
 using Torritix.Obviria.Update.XmlModels;
 using System.Threading;
 using Torritix.Obviria.UserSettings.Configuration;
-using Torritix.Obviria.Analytics;
 using Torritix.Obviria.Update.Operations.Domain.Models;
 using Torritix.Obviria.Hash;
 

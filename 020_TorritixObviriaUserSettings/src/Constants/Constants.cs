@@ -16,13 +16,17 @@ namespace Torritix.Obviria.UserSettings.Configuration.Constants
         DetermineUpdates
     }
 
+    /// <summary>
+    /// Everyday is the automatic mode under the GUI's name: both mean the every-N-days event
+    /// (ServiceCfg.UpdateScheduler.AutoUpdateIntervalDays).
+    /// </summary>
     public enum ScheduleModeOption
     {
         Auto,
         Manual,
         Weekly,
         Monthly,
-        Everyday
+        Everyday = Auto
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Torritix.Clarity.MVVM;
 using Torritix.Obviria.UserSettings.Configuration;
 using Torritix.Obviria.UserSettings.Configuration.Constants;
@@ -23,7 +24,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
 
         public List<ScheduleModeOption> ScheduleModeOptions
         {
-            get { return new List<ScheduleModeOption>((ScheduleModeOption[])Enum.GetValues(typeof(ScheduleModeOption))); }
+            get { return new List<ScheduleModeOption>(((ScheduleModeOption[])Enum.GetValues(typeof(ScheduleModeOption))).Distinct()); }
         }
 
         public DateTime Time

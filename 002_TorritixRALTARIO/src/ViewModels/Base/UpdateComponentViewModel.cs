@@ -60,18 +60,14 @@ namespace Torritix.RALTARIO.ViewModels.Base
             get { return Info.RequiresRebootToContinue; }
         }
 
-        /// <summary>
-        /// The components mapped from the service carry no dependency links (the service orders
-        /// dependent packages itself), so no item has or is a dependency here.
-        /// </summary>
         public bool HasDependency
         {
-            get { return false; }
+            get { return Info.HasDependency; }
         }
 
         public bool IsDependency
         {
-            get { return false; }
+            get { return Info.IsDependency; }
         }
 
         /// <summary>

@@ -754,7 +754,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
 
             // The selection follows AvailableUpdates. Each entry is matched to the service package
             // whose Identifier string equals the component's Identifier.
-            AvailableUpdates.ToComponentInfo().ForEach(update =>
+            AvailableUpdates.ToComponentInfo(true).ForEach(update =>
             {
                 selectedUpdates.Add(UpdatesFromService.Find(serviceUpdate => update.SoftwareComponent.Identifier == serviceUpdate.Identifier.ToString()));
             });
@@ -840,11 +840,13 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                 Size = Convert.ToInt64(updateComponent.FileSize),
                 Description = new DisplayString() { Display = (CDataString) updateComponent.Description}
             });
-            // These flags are set outside the constructor and carry over the dock, chained-reboot
-            // and inventory markers used elsewhere.
+            // These flags are set outside the constructor and carry over the dock, chained-reboot,
+            // inventory and dependency markers used elsewhere.
             item.IsDockUpdate = updateComponent.IsDockUpdate;
             item.RequiresRebootToContinue = updateComponent.IsRebootRequiredToContinue;
             item.IsInventoryComponent = updateComponent.IsInventoryComponent;
+            item.HasDependency = updateComponent.HasDependency;
+            item.IsDependency = updateComponent.IsDependency;
             return item;
         }
 

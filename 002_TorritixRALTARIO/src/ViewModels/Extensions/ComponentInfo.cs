@@ -80,6 +80,10 @@ namespace Torritix.RALTARIO.ViewModels.Extensions
         /// </summary>
         public bool RequiresRebootToContinue { get; set; }
 
+        public bool HasDependency { get; set; }
+
+        public bool IsDependency { get; set; }
+
         /// <summary>
         /// The update is for a component that the inventory found (not a new install).
         /// </summary>

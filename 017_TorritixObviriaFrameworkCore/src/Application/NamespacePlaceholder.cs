@@ -1,1 +1,0 @@
-namespace Torritix.Obviria.FrameworkCore.Application { internal static class NamespacePlaceholder { } }

@@ -1,1 +1,0 @@
-namespace Torritix.Obviria.FrameworkCore.Security.Permissions { internal static class NamespacePlaceholder { } }

@@ -1,1 +1,0 @@
-namespace Torritix.Obviria.FrameworkCore.WMI.CIMv2.Win32 { internal static class NamespacePlaceholder { } }

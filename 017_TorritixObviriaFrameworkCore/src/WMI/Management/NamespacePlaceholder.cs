@@ -1,1 +1,0 @@
-namespace Torritix.Obviria.FrameworkCore.WMI.Management { internal static class NamespacePlaceholder { } }

@@ -1,1 +1,0 @@
-namespace Torritix.Obviria.ServiceShell.ServiceModel { internal static class NamespacePlaceholder { } }
