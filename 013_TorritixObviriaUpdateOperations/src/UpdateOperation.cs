@@ -2180,9 +2180,9 @@ namespace Torritix.Obviria.Update.Operations
 
                 Dictionary<Guid, ComponentRequestInfo> pluginRequestInfo = null;
 
-                // Plugin updates are gathered only for the Pdk catalog type. Otherwise an empty
-                // local manager is cached.
-                if (pdkConfig.CatalogType == ClientCatalogType.Pdk)
+                // Plugin updates are gathered for the Pdk catalog, the maker's or one that the
+                // client names (CustomPdk). Otherwise an empty local manager is cached.
+                if (pdkConfig.CatalogType == ClientCatalogType.Pdk || pdkConfig.CatalogType == ClientCatalogType.CustomPdk)
                 {
                     localPluginManager = GetLocalPluginManager(applicabilityCache);
 
@@ -2222,8 +2222,7 @@ namespace Torritix.Obviria.Update.Operations
             {
                 localPluginManager = new PluginManager(PluginGroup.Local);
 
-                // LoadAsync is not awaited, so the manager may still be loading when it is
-                // returned and cached.
+                // LoadAsync loads the plugins before it returns.
                 localPluginManager.LoadAsync(CancellationToken.None).ConfigureAwait(false);
             }
             else

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
@@ -86,6 +88,34 @@ namespace Torritix.Tests.Shared
                 }
                 return (process.ExitCode, output.Result);
             }
+        }
+
+        /// <summary>
+        /// Starts the download server stand-in, serving bin/catalog on a free port; the caller
+        /// kills it.
+        /// </summary>
+        public static Process StartCatalogServer(out int port)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Process server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(BinDirectory, "Torritix.Stubs.CatalogServer", "CatalogServer.exe")}\" {port}") { UseShellExecute = false, RedirectStandardOutput = true });
+            server.StandardOutput.ReadLine(); // "Serving …": it listens
+            return server;
+        }
+
+        /// <summary>
+        /// A copy of the stub catalog in the fixture's folder, whose packages are read from
+        /// bin/catalog.
+        /// </summary>
+        public string CopyCatalogWithFolderBase()
+        {
+            string path = Path.Combine(Directory, "CatalogPC.xml");
+            XDocument catalog = XDocument.Load(Path.Combine(BinDirectory, "catalog", "CatalogPC.xml"));
+            catalog.Root.SetAttributeValue("baseLocation", Path.Combine(BinDirectory, "catalog"));
+            catalog.Save(path);
+            return path;
         }
 
         public void Change(Action<XElement> change)

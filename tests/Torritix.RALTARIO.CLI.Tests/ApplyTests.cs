@@ -19,10 +19,7 @@ namespace Torritix.RALTARIO.CLI.Tests
         public ApplyTests(ServiceFixture service)
         {
             _Service = service;
-            _Catalog = Path.Combine(_Service.Directory, "CatalogPC.xml");
-            XDocument catalog = XDocument.Load(Path.Combine(ServiceFixture.BinDirectory, "catalog", "CatalogPC.xml"));
-            catalog.Root.SetAttributeValue("baseLocation", Path.Combine(ServiceFixture.BinDirectory, "catalog"));
-            catalog.Save(_Catalog);
+            _Catalog = _Service.CopyCatalogWithFolderBase();
         }
 
         [Fact]

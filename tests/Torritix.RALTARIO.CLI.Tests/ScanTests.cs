@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using Torritix.Obviria.Configuration;
 using Torritix.Obviria.Configuration.Selector;
@@ -29,12 +27,7 @@ namespace Torritix.RALTARIO.CLI.Tests
         {
             _Service = service;
             ConfigManager.Configure(typeof(Settings), new FirstReadLastWriteSelector(SettingsStorage.RemoteSettingsRegistryStorage), true);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            _Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _Server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(ServiceFixture.BinDirectory, "Torritix.Stubs.CatalogServer", "CatalogServer.exe")}\" {_Port}") { UseShellExecute = false, RedirectStandardOutput = true });
-            _Server.StandardOutput.ReadLine(); // "Serving …": it listens
+            _Server = ServiceFixture.StartCatalogServer(out _Port);
         }
 
         /// <summary>

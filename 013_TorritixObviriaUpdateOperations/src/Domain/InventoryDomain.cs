@@ -22,11 +22,24 @@ namespace Torritix.Obviria.Update.Operations.Domain
         private static string ArchiveFilePath => Path.ChangeExtension(InventoryCatalog.FilePath, ".archive.xml");
 
         /// <summary>
-        /// The collector is installed with the service; this checks that it is there.
+        /// Runs the collector's updater (InvColPC_Update.exe beside it) with the catalog and the
+        /// proxy, to bring the collector up to the catalog's; without the updater the installed
+        /// collector is used. The collector must then be there.
         /// </summary>
         public static void UpdateInventoryCollector(string appName, ProxyInfo proxyInfo, CancellationToken cancellationToken, string catalogPath)
         {
             Updates.AbortIfCanceled(appName, cancellationToken);
+            if (File.Exists(InventoryCollector.UpdateExecutablePathName))
+            {
+                var arguments = string.Join(" ", new[] { catalogPath == null ? null : $"-catalog=\"{catalogPath}\"", proxyInfo?.Address == null ? null : $"-proxy=\"{proxyInfo.Address}\"" }.Where(argument => argument != null));
+                var execution = ExecutionFactory.CreateExecution(InventoryCollector.UpdateExecutablePathName, arguments, true, true);
+                var status = execution.Start();
+                _Logger.Info($"Inventory collector updater [{InventoryCollector.UpdateExecutablePathName} {arguments}]: {status}, exit code {execution.ExitCode}. {execution.StandardExecutionOutput}{execution.ErrorExecutionOutput}".Trim());
+            }
+            else
+            {
+                _Logger.Info($"No inventory collector updater [{InventoryCollector.UpdateExecutablePathName}]: the installed collector is used");
+            }
             if (!File.Exists(InventoryCollector.ExecutablePathName))
             {
                 throw new FileNotFoundException("The inventory collector is missing", InventoryCollector.ExecutablePathName);

@@ -7,6 +7,9 @@ using System.Linq;
 using System.Xml.Linq;
 using Torritix.Stubs.Device;
 
+// The version that the updater (Update/) compares with the catalog's InventoryComponent.
+[assembly: System.Reflection.AssemblyVersion("1.0.0.0")]
+
 namespace Torritix.Stubs.InvColPC
 {
     /// <summary>

@@ -24,16 +24,22 @@ namespace Torritix.Obviria.Update.Plugin
     }
 
     /// <summary>
-    /// What the host tells a plugin while it works for it.
+    /// What the host tells a plugin while it works for it: the folder its files go to, and each
+    /// file's state (StateChanged).
     /// </summary>
     public interface IPluginContext
     {
+        string DownloadPath { get; }
+
+        event EventHandler<StateChangedEventArgs> StateChanged;
+
         void OnStateChanged(StateChangedEventArgs e);
     }
 
     /// <summary>
     /// The files a plugin needs to decide on its updates.
     /// </summary>
+    [Serializable]
     public sealed class ManifestRequestInfo
     {
         public List<ComponentRequestItemInfo> RequestItemList { get; set; } = new List<ComponentRequestItemInfo>();
@@ -42,6 +48,7 @@ namespace Torritix.Obviria.Update.Plugin
     /// <summary>
     /// The updates a plugin offers, each with its files.
     /// </summary>
+    [Serializable]
     public sealed class FileRequestInfo
     {
         public List<ComponentRequestGroupInfo> RequestGroupList { get; set; } = new List<ComponentRequestGroupInfo>();
@@ -52,6 +59,7 @@ namespace Torritix.Obviria.Update.Plugin
         }
     }
 
+    [Serializable]
     public sealed class UpdateResultInfo
     {
         public bool RebootSystem { get; set; }

@@ -8,6 +8,7 @@ namespace Torritix.Obviria.Update.Plugin
     /// <summary>
     /// The updates of one plugin, as groups of files.
     /// </summary>
+    [Serializable]
     public sealed class ComponentRequestInfo
     {
         public ComponentRequestInfo(List<ComponentRequestGroupInfo> requestGroupList)
@@ -26,6 +27,7 @@ namespace Torritix.Obviria.Update.Plugin
     /// <summary>
     /// One update of a plugin and the files it is made of.
     /// </summary>
+    [Serializable]
     public sealed class ComponentRequestGroupInfo
     {
         public Guid UniqueID { get; set; }
@@ -45,6 +47,7 @@ namespace Torritix.Obviria.Update.Plugin
     /// <summary>
     /// One file a plugin asks for: where it comes from, where it goes and its hash.
     /// </summary>
+    [Serializable]
     public sealed class ComponentRequestItemInfo
     {
         public Uri RequestUri { get; set; }
@@ -52,11 +55,13 @@ namespace Torritix.Obviria.Update.Plugin
         public HashInfo Hash { get; set; }
 
         /// <summary>
-        /// An item is valid when it names both its source and a rooted target path.
+        /// An item is valid when it names both its source and a rooted target path inside the
+        /// plugin's download folder.
         /// </summary>
         public bool IsValid(IPluginContext pluginContext)
         {
-            return RequestUri != null && !string.IsNullOrWhiteSpace(FilePathName) && System.IO.Path.IsPathRooted(FilePathName);
+            return RequestUri != null && !string.IsNullOrWhiteSpace(FilePathName) && System.IO.Path.IsPathRooted(FilePathName)
+                && System.IO.Path.GetFullPath(FilePathName).StartsWith(System.IO.Path.GetFullPath(pluginContext.DownloadPath).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar);
         }
 
         /// <summary>
@@ -68,6 +73,7 @@ namespace Torritix.Obviria.Update.Plugin
         }
     }
 
+    [Serializable]
     public sealed class HashInfo
     {
         public byte[] Data { get; set; }

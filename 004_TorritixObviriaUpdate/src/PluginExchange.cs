@@ -38,6 +38,7 @@ namespace Torritix.Obviria.Update.Custom
     /// <summary>
     /// The host's answer for one requested file.
     /// </summary>
+    [Serializable]
     public sealed class ResponseItemInfo
     {
         public ResponseItemInfo(Uri requestUri, string filePathName, ResponseState state)
@@ -57,6 +58,7 @@ namespace Torritix.Obviria.Update.Custom
     /// <summary>
     /// The host's answers for all the files of one request.
     /// </summary>
+    [Serializable]
     public sealed class ResponseInfo
     {
         public ResponseInfo(ReadOnlyCollection<ResponseItemInfo> responseItemList)
@@ -67,6 +69,7 @@ namespace Torritix.Obviria.Update.Custom
         public ReadOnlyCollection<ResponseItemInfo> ResponseItemList { get; }
     }
 
+    [Serializable]
     public sealed class StateChangedEventArgs : EventArgs
     {
         public StateChangedEventArgs(HostStage stage, ResponseItemInfo responseItemInfo)
@@ -83,6 +86,7 @@ namespace Torritix.Obviria.Update.Custom
     /// <summary>
     /// Progress that a plugin reports while it gathers its request.
     /// </summary>
+    [Serializable]
     public sealed class RequestProgressInfo
     {
     }
@@ -90,6 +94,7 @@ namespace Torritix.Obviria.Update.Custom
     /// <summary>
     /// Progress that a plugin reports while it installs.
     /// </summary>
+    [Serializable]
     public sealed class UpdateProgressInfo
     {
     }
@@ -100,6 +105,7 @@ namespace Torritix.Obviria.Update.Custom
     /// </summary>
     public sealed class MarshalProgress<T> : MarshalByRefObject, IProgress<T>
     {
+
         public void Report(T value)
         {
         }
