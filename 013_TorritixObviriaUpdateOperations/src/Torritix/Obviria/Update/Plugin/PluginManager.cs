@@ -48,10 +48,18 @@ namespace Torritix.Obviria.Update.Plugin
                     continue;
                 }
                 _PluginContainerList.Add(container);
-                foreach (RemotePlugin plugin in container.Container.CreatePlugins(Settings.General.PluginDownloadPath))
+                try
                 {
-                    _PluginHoodList.Add(new PluginHood(new PluginProxy(plugin), plugin.Context));
-                    _Logger.Info($"{_PluginGroup} plugin '{plugin.DisplayName}' ({plugin.UniqueID}) loaded from [{pluginPathName}]");
+                    foreach (RemotePlugin plugin in container.Container.CreatePlugins(Settings.General.PluginDownloadPath))
+                    {
+                        _PluginHoodList.Add(new PluginHood(new PluginProxy(plugin), plugin.Context));
+                        _Logger.Info($"{_PluginGroup} plugin '{plugin.DisplayName}' ({plugin.UniqueID}) loaded from [{pluginPathName}]");
+                    }
+                }
+                catch (Exception exception)
+                {
+                    // As a module that cannot be loaded: the other plugins and the module go on.
+                    _Logger.Error($"Unable to create the plugins of [{pluginPathName}]", exception);
                 }
             }
             return Task.CompletedTask;
