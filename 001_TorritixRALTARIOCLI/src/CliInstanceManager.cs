@@ -19,8 +19,9 @@ namespace Torritix.RALTARIO.CLI
 
     ~CliInstanceManager()
     {
+      // The finalizer thread does not own the mutex, so it can only close the handle.
       if (this.releaseRequired)
-        this.ReleaseInstance();
+        CliInstanceManager._mutex.Close();
     }
 
     public void ReleaseInstance()
@@ -29,6 +30,7 @@ namespace Torritix.RALTARIO.CLI
         return;
       CliInstanceManager._mutex.ReleaseMutex();
       CliInstanceManager._mutex.Close();
+      this.releaseRequired = false;
     }
 
     public bool IsFirstInstance()
@@ -36,7 +38,8 @@ namespace Torritix.RALTARIO.CLI
       CliInstanceManager._mutex = new Mutex(false, "Global\\TorritixClientSystemUpdate");
       // Zero timeout returns at once; true means this process now owns the mutex, false that
       // another instance holds it.
-      return CliInstanceManager._mutex.WaitOne(0, false);
+      this.releaseRequired = CliInstanceManager._mutex.WaitOne(0, false);
+      return this.releaseRequired;
     }
   }
 }
