@@ -190,6 +190,12 @@ namespace Torritix.RALTARIO.CLI.Operations
                         this.IsRunning = false;
                     }
                 }
+                else
+                {
+                    CliLog.LogInfo(MSG_APP_ERROR, false, true);
+                    Program.ReturnCode = ReturnCodes.FatalError;
+                    this.IsRunning = false;
+                }
             }
             catch (Exception ex)
             {
