@@ -153,6 +153,11 @@ namespace Torritix.RALTARIO.CLI.Operations
           // Perform driver restore
           _updateCliModel.DriverRestore(DoDriverRestore_Complete, DoDriverRestore_Failed, DoDriverRestore_Cancellation);
         }
+        else
+        {
+          // Service became busy again; wait for it and try once more.
+          DoDriverRestore();
+        }
       }
       catch (Exception ex)
       {
