@@ -196,9 +196,9 @@ namespace Torritix.RALTARIO.CLI
             scheduleConfiguration.ScheduleMode = ScheduleModeOption.Monthly;
             if (values.Length == 2)
             {
-                // The parsed day must be 31 or less before it is stored as text. Later it is
+                // The parsed day must be from 1 to 31 before it is stored as text. Later it is
                 // converted back to a number for the scheduler.
-                if (int.TryParse(values[0].Trim(), out day) && Convert.ToInt32(values[0]) <= 31)
+                if (int.TryParse(values[0].Trim(), out day) && day >= 1 && Convert.ToInt32(values[0]) <= 31)
                 {
                     scheduleConfiguration.DayOfMonth = day.ToString();
                 }
@@ -870,7 +870,7 @@ namespace Torritix.RALTARIO.CLI
             {
                 // The stream is opened exclusively, so another process cannot read or write the
                 // file while the export runs.
-                using (FileStream fileStream = File.Open(configExportLocation, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                using (FileStream fileStream = File.Open(configExportLocation, FileMode.Create, FileAccess.Write, FileShare.None))
 
                 using (XmlExporter xmlExporter = new XmlExporter(fileStream))
                 {
