@@ -496,9 +496,10 @@ namespace Torritix.RALTARIO
             }
             catch (Exception ex)
             {
-                // Any startup failure is logged at Debug level and swallowed, leaving the
-                // application running.
-                _Logger.Debug(string.Format("OnStartup Error {0}", ex.Message), ex);
+                // Any startup failure is logged at Error level and ends the application with
+                // InvalidSystem.
+                _Logger.Error(string.Format("OnStartup Error {0}", ex.Message), ex);
+                Current.Shutdown((int)ExitCode.InvalidSystem);
             }
         }
 
