@@ -183,15 +183,22 @@ namespace Torritix.RALTARIO.ViewModels.Base
 
         private void LogBitLockerStatus()
         {
-            var message = (IsBitLockerOperationInProgress ?
-                "BitLocker operation is in progress on at least one OS volume" :
-                "BitLocker operation is not in progress on any OS volume");
-            _logger.Info(message);
+            try
+            {
+                var message = (IsBitLockerOperationInProgress ?
+                    "BitLocker operation is in progress on at least one OS volume" :
+                    "BitLocker operation is not in progress on any OS volume");
+                _logger.Info(message);
 
-            message = (IsBitLockerEnabled ?
-                "BitLocker is enabled on at least one OS volume" :
-                "BitLocker is not enabled on any OS volume");
-            _logger.Info(message);
+                message = (IsBitLockerEnabled ?
+                    "BitLocker is enabled on at least one OS volume" :
+                    "BitLocker is not enabled on any OS volume");
+                _logger.Info(message);
+            }
+            catch (Exception ex)
+            {
+                _logger.Warn("Unable to log the BitLocker status.", ex);
+            }
         }
 
         #endregion
@@ -2097,10 +2104,10 @@ namespace Torritix.RALTARIO.ViewModels.Base
                 mvm.SystemInventoryChanged(this);
             }
 
-            // Only the marker value, in any case, skips the library lookup. A user-specified path
-            // still goes through DetermineSystemDriverLibrary first, and the marker goes straight
+            // Only the marker value, in any case, goes through the library lookup. The marker goes
+            // through DetermineSystemDriverLibrary first, and a user-specified path goes straight
             // to download.
-            if (!Settings.AdvancedDriverRestore.CabPath.ToString().Equals("$TORRITIX$",
+            if (Settings.AdvancedDriverRestore.CabPath.ToString().Equals("$TORRITIX$",
                     StringComparison.InvariantCultureIgnoreCase))
             {
                 try
