@@ -881,8 +881,12 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                     progress.ProgressChanged += (sender, status) =>
                     {
                         // The flag is passed by value, so assignments inside ChangeADRVisualState
-                        // do not change this local.
+                        // do not change this local. A confirmed cancel is recorded here instead.
                         ChangeADRVisualState(status, cancelOperationCompleted);
+                        if (status.IsCanceled && (status.IsCancellationRequested || status.IsFaulted))
+                        {
+                            cancelOperationCompleted = true;
+                        }
                     };
 
                     // Call and wait for apply driver restore
