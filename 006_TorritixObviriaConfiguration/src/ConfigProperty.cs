@@ -80,8 +80,8 @@ namespace Torritix.Obviria.Configuration
             }
             else
             {
-                // A null value becomes default(T). For value types the unboxing cast throws.
-                SetValue(new ConfigValue<T>((T)(object)null, false));
+                // A null value resets the property to its default.
+                SetValue(ConfigValue<T>.Default);
             }
         }
 
