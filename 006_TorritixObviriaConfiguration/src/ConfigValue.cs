@@ -52,8 +52,8 @@ namespace Torritix.Obviria.Configuration
         ///<returns>The string representation of the value of this instance.</returns>
         public override string ToString()
         {
-            // Throws NullReferenceException when the value is null.
-            return _Value.ToString();
+            // Returns an empty string when the value is null.
+            return _Value==null ? string.Empty : _Value.ToString();
         }
 
         ///<summary>Extracts Value from the ConfigValue<T> structure and returns it with casting to the <see cref="T"/> type.</summary>
