@@ -27,29 +27,32 @@ namespace Torritix.Obviria.Configuration
         public static object FromSimple(Type valueType, object value)
         {
             Func<object, object> createConfigValue;
-            if (!_TypeToCreateMap.TryGetValue(valueType, out createConfigValue))
+            lock (_TypeToCreateMap)
             {
-                // Looks up the non-public (T, bool?) constructor. The cache is a plain Dictionary,
-                // so concurrent first calls for the same type can race on Add.
-                ConstructorInfo configValueContructorInfo=typeof(ConfigValue<>).MakeGenericType(valueType).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new []{valueType, typeof(bool?)}, null);
-                ParameterExpression parameterExpression=Expression.Parameter(typeof(object), "Value");
-                // The compiled delegate unboxes or casts the object to T and boxes the result. The
-                // null flag marks the value as neither default nor explicitly custom.
-                _TypeToCreateMap.Add(valueType, createConfigValue=Expression.Lambda<Func< object, object>>
-                    (
-                        Expression.Convert
-                            (
-                                Expression.New
-                                    (
-                                        configValueContructorInfo,
-                                        Expression.Convert(parameterExpression, valueType),
-                                        Expression.Constant(null, typeof(bool?))
-                                    ),
-                                typeof(object)
-                            ),
-                        parameterExpression
-                    ).Compile()
-                  );
+                if (!_TypeToCreateMap.TryGetValue(valueType, out createConfigValue))
+                {
+                    // Looks up the non-public (T, bool?) constructor. The cache is a plain Dictionary,
+                    // so all access to it is done under a lock.
+                    ConstructorInfo configValueContructorInfo=typeof(ConfigValue<>).MakeGenericType(valueType).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new []{valueType, typeof(bool?)}, null);
+                    ParameterExpression parameterExpression=Expression.Parameter(typeof(object), "Value");
+                    // The compiled delegate unboxes or casts the object to T and boxes the result. The
+                    // null flag marks the value as neither default nor explicitly custom.
+                    _TypeToCreateMap.Add(valueType, createConfigValue=Expression.Lambda<Func< object, object>>
+                        (
+                            Expression.Convert
+                                (
+                                    Expression.New
+                                        (
+                                            configValueContructorInfo,
+                                            Expression.Convert(parameterExpression, valueType),
+                                            Expression.Constant(null, typeof(bool?))
+                                        ),
+                                    typeof(object)
+                                ),
+                            parameterExpression
+                        ).Compile()
+                      );
+                }
             }
             return createConfigValue(value);
         }
