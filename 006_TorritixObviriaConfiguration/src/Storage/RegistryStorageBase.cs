@@ -105,10 +105,10 @@ namespace Torritix.Obviria.Configuration.Storage
         protected sealed override bool CanStore<T>()
         {
             var argType = typeof (T);
-            // Accepts primitives, enums, string, DateTime and TimeSpan, arrays of these, and
-            // nullable forms of them. Nullable arrays and jagged arrays are rejected.
+            // Accepts primitives, enums, string, DateTime and TimeSpan, one-dimensional arrays of these,
+            // and nullable forms of them. Nullable arrays and jagged arrays are rejected.
             if (!IsSimpleType<T>(argType)
-                && !(argType.IsArray && argType.HasElementType && IsSimpleType<T>(argType.GetElementType())))
+                && !(argType.IsArray && argType.HasElementType && argType.GetArrayRank() == 1 && IsSimpleType<T>(argType.GetElementType())))
             {
                 if (argType.GetTypeInfo().IsGenericType && (argType.GetGenericTypeDefinition() == typeof(Nullable<>)))
                 {
@@ -220,10 +220,9 @@ namespace Torritix.Obviria.Configuration.Storage
                                 converter = item => Double.Parse(item);
                                 break;
                             case 12: //case typeof(IntPtr):
-                                // Array pointers are always parsed as 32-bit values. In a 64-bit
-                                // process, items written above int.MaxValue fail with
-                                // OverflowException.
-                                converter = item => new IntPtr(Int32.Parse(item));
+                                // Array pointers are parsed as 64-bit values and then narrowed to
+                                // the pointer size of the process.
+                                converter = item => new IntPtr(Int64.Parse(item));
                                 break;
                             case 13: //case typeof(UIntPtr):
                                 converter = item => new UIntPtr(UInt32.Parse(item));
@@ -240,7 +239,13 @@ namespace Torritix.Obviria.Configuration.Storage
                                 converter = item => TimeSpan.Parse(item);
                                 break;
                             default:
-                                // This case can not happen as the CaseMap will prevent this
+                                // Enums are written by name and parsed back by name.
+                                if (elementType.GetTypeInfo().IsEnum)
+                                {
+                                    converter = item => Enum.Parse(elementType, item);
+                                    break;
+                                }
+                                // Other element types are not expected here.
                                 throw new ArgumentOutOfRangeException("elementType");
                         }
 
@@ -363,8 +368,8 @@ namespace Torritix.Obviria.Configuration.Storage
                                 break;
                             case TimeSpan span:
                                 // A TimeSpan of 1 day 2 h 3 min 4 s gives "1.02:03:04.0000000".
-                                // Negative spans are formatted without a sign.
-                                trgValue[i] = span.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
+                                // Negative spans get a leading minus sign.
+                                trgValue[i] = (span < TimeSpan.Zero ? "-" : "") + span.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
                                 break;
                             case null:
                                 trgValue[i] = NULL_VALUE;
@@ -471,7 +476,7 @@ namespace Torritix.Obviria.Configuration.Storage
                         break;
                     case TimeSpan timeSpan:
                         registryValueKind = LocalRegistryValueKind.String;
-                        propValue = timeSpan.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
+                        propValue = (timeSpan < TimeSpan.Zero ? "-" : "") + timeSpan.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
                         break;
                     // Enums are written by name. Combined flags are written in comma-joined form
                     // such as "A, B".
