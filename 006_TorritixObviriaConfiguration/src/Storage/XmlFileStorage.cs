@@ -75,7 +75,7 @@ namespace Torritix.Obviria.Configuration.Storage
             var type = typeof(T);
             if (IsSimpleType<T>(type))
                 return true;
-            if (type.IsArray && type.HasElementType)
+            if (type.IsArray && type.HasElementType && type.GetArrayRank() == 1)
             {
                 var elementType = type.GetElementType();
                 if (IsSimpleType<T>(elementType))
@@ -271,7 +271,7 @@ namespace Torritix.Obviria.Configuration.Storage
                 {
                     // A fixed day-and-time layout with seven fraction digits keeps the full tick
                     // precision for TimeSpan.Parse on the way back.
-                    return new XElement("Value", ((TimeSpan)value).ToString("d\\.hh\\:mm\\:ss\\.fffffff"));
+                    return new XElement("Value", ((TimeSpan)value).ToString((((TimeSpan)value) < TimeSpan.Zero ? "\\-" : "") + "d\\.hh\\:mm\\:ss\\.fffffff"));
                 }
 
                 if (value is IntPtr)
@@ -333,22 +333,28 @@ namespace Torritix.Obviria.Configuration.Storage
             // The counter lets at most one save run and one wait behind it; further requests
             // arriving meanwhile are dropped, because the waiting save will copy the document
             // after their changes are already in it.
-            if (Interlocked.Increment(ref _SaveCounter) <= 2)
-                using (await _SaveSync.EnterAsync().ConfigureAwait(false))
-                {
-                    XDocument copy;
-                    lock (_Document)
-                        copy = new XDocument(_Document);
-                    using (var stream = File.Open(_TemporaryPathName, FileMode.Create, FileAccess.Write, FileShare.None))
-                        copy.Save(stream);
-                    // The old file is deleted before the move because File.Move will not overwrite
-                    // an existing target.
-                    File.Delete(_FilePathName);
-                    File.Move(_TemporaryPathName, _FilePathName);
-                }
-            // The counter is decremented even when the save was skipped, balancing the increment
-            // above.
-            Interlocked.Decrement(ref _SaveCounter);
+            try
+            {
+                if (Interlocked.Increment(ref _SaveCounter) <= 2)
+                    using (await _SaveSync.EnterAsync().ConfigureAwait(false))
+                    {
+                        XDocument copy;
+                        lock (_Document)
+                            copy = new XDocument(_Document);
+                        using (var stream = File.Open(_TemporaryPathName, FileMode.Create, FileAccess.Write, FileShare.None))
+                            copy.Save(stream);
+                        // The old file is deleted before the move because File.Move will not overwrite
+                        // an existing target.
+                        File.Delete(_FilePathName);
+                        File.Move(_TemporaryPathName, _FilePathName);
+                    }
+            }
+            finally
+            {
+                // The counter is decremented even when the save was skipped or failed, balancing
+                // the increment above.
+                Interlocked.Decrement(ref _SaveCounter);
+            }
         }
 
         /// <summary>
