@@ -145,13 +145,15 @@ namespace Torritix.GUI.Core.Events
 
                     _onBitLockerStatusChangedHandler?.Invoke();
                 }
-                // Not reached when the check or the callback throws, so after an exception the
-                // watcher stays stopped.
-                _bitLockerWatcherTimer.Start();
             }
             catch (Exception ex)
             {
                 _Logger.Error("Exception occurred while trying to check if the BitLocker status has changed.", ex);
+            }
+            finally
+            {
+                // Also reached when the check or the callback throws, so the watcher keeps running.
+                _bitLockerWatcherTimer?.Start();
             }
         }
 
