@@ -63,8 +63,8 @@ namespace Torritix.GUI.Core.Extensions
                 switch (startupResult)
                 {
                     case StartupResult.CCTKReboot:
-                        // A CCTKReboot result exits with the InvalidArguments code.
-                        application.Shutdown((int)AppHandler.ExitCode.InvalidArguments);
+                        // A CCTKReboot result exits with the RebootRequired code.
+                        application.Shutdown((int)AppHandler.ExitCode.RebootRequired);
                         break;
 
                     case StartupResult.AlreadyActive:
