@@ -212,7 +212,7 @@ namespace Torritix.Obviria.ServiceShell
             // UnregisterAll takes its own lock per token, so no lock is needed here.
             try
             {
-                ((ModuleManager)this._ServiceHost.SingletonInstance).UnregisterAll(ModuleUnregisterReason.Stop);
+                ((ModuleManager)this._ServiceHost?.SingletonInstance)?.UnregisterAll(ModuleUnregisterReason.Stop);
             }
             catch (Exception e)
             {
@@ -222,7 +222,7 @@ namespace Torritix.Obviria.ServiceShell
             finally
             {
                 // The host is closed even when unregistration throws.
-                this._ServiceHost.Close();
+                this._ServiceHost?.Close();
                 _Logger.Info("ServiceShell stopped");
             }
         }
@@ -234,7 +234,7 @@ namespace Torritix.Obviria.ServiceShell
         {
             try
             {
-                ((ModuleManager)this._ServiceHost.SingletonInstance).UnregisterAll(ModuleUnregisterReason.Shutdown);
+                ((ModuleManager)this._ServiceHost?.SingletonInstance)?.UnregisterAll(ModuleUnregisterReason.Shutdown);
             }
             catch (Exception e)
             {
@@ -243,7 +243,7 @@ namespace Torritix.Obviria.ServiceShell
             }
             finally
             {
-                this._ServiceHost.Close();
+                this._ServiceHost?.Close();
                 _Logger.Info("ServiceShell shutdown");
             }
         }
