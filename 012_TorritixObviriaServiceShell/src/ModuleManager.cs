@@ -160,7 +160,10 @@ namespace Torritix.Obviria.ServiceShell
             {
                 // A count of 0 releases until the reference count reaches 0, unloading the module
                 // whatever its references.
-                Unregister(unregisterReason, token, 0);
+                lock (this._RootSync)
+                {
+                    Unregister(unregisterReason, token, 0);
+                }
             }
         }
 
@@ -310,7 +313,7 @@ namespace Torritix.Obviria.ServiceShell
             }
             else
             {
-                lookup.Add(assemblyPathName, new ModuleInfo(assemblyPathName, false));
+                lookup.Add(assemblyPathName, new ModuleInfo(assemblyPathName, !lookup.Any()));
             }
         }
 
