@@ -119,7 +119,7 @@ namespace Torritix.Obviria.Update.Operations
 
             // A local, non-network cab skips both download and hash checks. Its signature is the
             // only verification, so it must be checked here before Pass2 extracts it.
-            if ((_DriverCabSourceLocation != null) && !Shell.PathIsNetworkPath(_DriverCabSourceLocation.LocalPath))
+            if ((_DriverCabSourceLocation != null) && _DriverCabSourceLocation.IsFile && !Shell.PathIsNetworkPath(_DriverCabSourceLocation.LocalPath))
             {
                 _DriversCabLocalFilePath = _DriverCabSourceLocation.LocalPath;
 
