@@ -307,7 +307,7 @@ namespace Torritix.Obviria.Update.Operations
 					{
 						// Membership uses the package type's equality, so the scanned list and the
 						// applied components must compare equal for this test to work.
-						if (!prescribedUpdates.Contains(applyResult1.UpdateComponent))
+						if (prescribedUpdates.Contains(applyResult1.UpdateComponent))
 						{
 							rebootNeeded |= new ApplyResultCodeUnit(applyResult1.Code).IsRebootRequired;
 
