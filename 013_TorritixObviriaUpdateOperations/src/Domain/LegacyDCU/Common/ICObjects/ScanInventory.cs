@@ -748,12 +748,17 @@ namespace Torritix.Obviria.Update.Operations.Domain.LegacyDCU.Common.ICObjects
         }
 
         /// <summary>
-        /// This reads the _systemDevices cache directly, so GetSystemDevices must have run first or
-        /// the loops throw. A matching componentID wins; otherwise vendor and device ids are
+        /// This loads the _systemDevices cache when it is empty. A matching componentID wins;
+        /// otherwise vendor and device ids are
         /// required.
         /// </summary>
         public InvColDevice GetDevice(string deviceID, string subDeviceID, string subVendorID, string vendorID, string componentID)
         {
+            if (_systemDevices == null)
+            {
+                GetSystemDevices();
+            }
+
             if (!string.IsNullOrWhiteSpace(componentID))
             {
                 // First search for the device based on the component id in the device entries
