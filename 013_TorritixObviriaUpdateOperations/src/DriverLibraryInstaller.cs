@@ -38,12 +38,12 @@ namespace Torritix.Obviria.Update.Operations
             _Logger.Debug(string.Format("Install complete for iteration {0} with exit code {1}", incrementedItrCount, installExitCode.ToString()));
             // The DPInst exit code is split into bytes, lowest first. For example, exit code
             // 0x40000102 gives byte 0 = 0x02, byte 1 = 0x01 and byte 3 = 0x40. If the install
-            // never completes, the code stays -1, so every byte reads 0xFF.
-            byte[] returnCodeBytes = IntToByteArray(installExitCode);
+            // never completes, the code stays -1; it is then decoded as 0 and the pass counts as failed.
+            byte[] returnCodeBytes = IntToByteArray(installExitCode == -1 ? 0 : installExitCode);
             // Byte DriverPkgFailedInstallOrRestart of the exit code carries the overall state; the
             // other bytes are per-category package counts decoded by IntToByteArray.
             FailedOrRestart failedOrRestart = (FailedOrRestart)returnCodeBytes[DPInstReturnCodes.DriverPkgFailedInstallOrRestart];
-            if (failedOrRestart == FailedOrRestart.DriverPkgFailedToInstall)
+            if (failedOrRestart == FailedOrRestart.DriverPkgFailedToInstall || installExitCode == -1)
             {
                 iterativeDriverInstallFails = 1;
             }

@@ -33,12 +33,11 @@ namespace Torritix.Obviria.Update.Operations.Tests
         }
 
         /// <summary>
-        /// DPInst is not there: its run ends with -1, whose bytes 0xFF read as packages installed
-        /// with neither a failure nor a restart; pnputil (the stand-in beside the service) installs
-        /// the driver. An "install all" driver asks for a reboot.
+        /// DPInst is not there: its run ends with -1, which counts as a failed pass with nothing
+        /// installed; pnputil (the stand-in beside the service) installs the driver.
         /// </summary>
         [Fact]
-        public void WithoutDPInstPnputilInstallsAndTheFailedRunReadsAsInstalled()
+        public void WithoutDPInstPnputilInstallsAndTheFailedRunCountsAsFailed()
         {
             ServiceCfg.InstallPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Torritix.Obviria.ServiceShell"));
             Library("Voyager 14 7440", ("VIDEO", false), ("CHIPSET", true));
@@ -47,8 +46,8 @@ namespace Torritix.Obviria.Update.Operations.Tests
 
             installer.InstallAll(null);
 
-            Assert.Equal(new[] { "VIDEO True True False", "CHIPSET True True True" }, installer.InstallResults.Select(result => $"{result.DeviceName} {result.IsCompleted} {result.IsInstalled} {result.IsRebootRequired}"));
-            Assert.True(installer.IsRebootRequired);
+            Assert.Equal(new[] { "VIDEO True False False", "CHIPSET True False False" }, installer.InstallResults.Select(result => $"{result.DeviceName} {result.IsCompleted} {result.IsInstalled} {result.IsRebootRequired}"));
+            Assert.False(installer.IsRebootRequired);
             Assert.Equal("31.9.0.1", (string)XDocument.Load(_Machine).Root.Element("Devices").Elements("Device").Single(device => (string)device.Attribute("componentID") == "104151").Attribute("version"));
         }
 

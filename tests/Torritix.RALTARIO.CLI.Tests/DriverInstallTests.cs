@@ -24,7 +24,7 @@ namespace Torritix.RALTARIO.CLI.Tests
         public void TheLibraryOfTheModelInstallsItsDrivers()
         {
             var (exitCode, output) = _Service.Run(CLI, $"/driverInstall -driverLibraryLocation={Path.Combine(ServiceFixture.BinDirectory, "driverlibrary", "DriverLibrary_7440.cab")}");
-            Assert.True(exitCode == 1, output); // the chipset driver installs all: a reboot is needed
+            Assert.True(exitCode == 0, output);
             Assert.Contains("4 of 4 successfully installed.", output);
             XElement devices = XDocument.Load(_Service.MachineFile).Root.Element("Devices");
             Assert.Equal("31.0.101.5592", (string)devices.Elements().Single(device => (string)device.Attribute("componentID") == "104151").Attribute("version"));
