@@ -64,7 +64,7 @@ namespace Torritix.Obviria.Update
         {
             // Unloading waits for the load task to finish first, so it never runs against a
             // half-loaded set; Wait blocks disposal until both are done.
-            _GlobalPluginLoadTask.ContinueWith(tsk => _GlobalPluginManager.UnloadAsync(ModuleUnloadReason.None, System.Threading.CancellationToken.None)).Wait();
+            _GlobalPluginLoadTask.ContinueWith(tsk => _GlobalPluginManager.UnloadAsync(ModuleUnloadReason.None, System.Threading.CancellationToken.None)).Unwrap().Wait();
         }
 
         /// <summary>
