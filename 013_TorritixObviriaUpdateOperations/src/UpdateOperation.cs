@@ -912,8 +912,9 @@ namespace Torritix.Obviria.Update.Operations
 
                     if (updatesToInstall != null && updatesToInstall.Count > 0)
                         updatesToExecuteWithInstallOrder = updatesToExecuteWithInstallOrder.Concat(updatesToInstall)
+                                                                   .GroupBy(updatePkg => updatePkg.Key)
                                                                    .ToDictionary(updatePkg => updatePkg.Key,
-                                                                                 updateInstallOrder => updateInstallOrder.Value);
+                                                                                 updateInstallOrder => updateInstallOrder.Max(item => item.Value));
                 }
             }
 
@@ -1304,9 +1305,10 @@ namespace Torritix.Obviria.Update.Operations
                         }
                         catch (Exception ex)
                         {
-                            // An exception during hashing is only logged. It sets no error flag,
-                            // so the package can still pass if its size and signature are fine.
+                            // An exception during hashing counts as a hash failure.
                             _Logger.Error($"Error verifying Package '{package.Name}', [{ex.StackTrace}]");
+                            fileErrors |= UpdateOperationFileErrors.HashError;
+                            hashCheckPassed = DownloadResultCode.HashError;
                         }
 
                         // [Signature Verification]
