@@ -252,7 +252,7 @@ namespace Torritix.Obviria.UpdateTelemetry.Platinum
                 this._client.ScheduleStop();
                 Trace.WriteLine("Eventing folder path not found.");
             }
-            else if ((ex.ExceptionDetails.GetType() == MessageClientConfiguration.MessageClientAssembly.GetType("Torritix.Pla.P1.MessageClient.FolderPathException")) ||
+            else if ((ex.ExceptionDetails.GetType() == MessageClientConfiguration.MessageClientAssembly.GetType("Torritix.Pla.P1.MessageClient.ProxySettingException")) ||
                      (ex.ExceptionDetails.GetType() == QuartzAssembly.GetType("Quartz.JobExecutionException") &&
                      ex.ExceptionDetails.InnerException?.GetType() == QuartzAssembly.GetType("Quartz.SchedulerException") &&
                      ex.ExceptionDetails.InnerException.InnerException?.GetType() == MessageClientConfiguration.MessageClientAssembly.GetType("Torritix.Pla.P1.MessageClient.ProxySettingException")))
