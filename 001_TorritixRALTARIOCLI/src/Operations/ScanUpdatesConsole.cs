@@ -169,6 +169,12 @@ namespace Torritix.RALTARIO.CLI.Operations
                         IsRunning = false;
                     }
                 }
+                else
+                {
+                    CliLog.LogInfo(MSG_APP_ERROR, true, true);
+                    Program.ReturnCode = ReturnCodes.FatalError;
+                    IsRunning = false;
+                }
             }
             catch (Exception ex)
             {
