@@ -28,17 +28,17 @@ namespace Torritix.Obviria.Configuration.Tests
             XmlCfg.Count = 7;
             XmlCfg.Net.Mode = Mode.Manual;
             XmlCfg.Net.Hosts = new[] { "a", "b" };
-            XmlCfg.Net.Timeout = TimeSpan.FromMinutes(2);
+            XmlCfg.Net.Timeout = TimeSpan.FromMinutes(-2);
             Assert.Equal(7, (int)XmlCfg.Count);
             Assert.Equal(new[] { "a", "b" }, (string[])XmlCfg.Net.Hosts);
 
             // The file is saved in the background; the last value set shows the save is complete.
-            Assert.True(SpinWait.SpinUntil(() => { try { return File.ReadAllText(path).Contains("0.00:02:00"); } catch (IOException) { return false; } }, 5000));
+            Assert.True(SpinWait.SpinUntil(() => { try { return File.ReadAllText(path).Contains("-0.00:02:00"); } catch (IOException) { return false; } }, 5000));
             ConfigManager.Configure(typeof(XmlCfgReloaded), new FirstReadLastWriteSelector(new XmlFileStorage(path)));
             Assert.Equal(7, (int)XmlCfgReloaded.Count);
             Assert.Equal(Mode.Manual, (Mode)XmlCfgReloaded.Net.Mode);
             Assert.Equal(new[] { "a", "b" }, (string[])XmlCfgReloaded.Net.Hosts);
-            Assert.Equal(TimeSpan.FromMinutes(2), (TimeSpan)XmlCfgReloaded.Net.Timeout);
+            Assert.Equal(TimeSpan.FromMinutes(-2), (TimeSpan)XmlCfgReloaded.Net.Timeout);
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace Torritix.Obviria.Configuration.Tests
             MemCfg.Secret = "s3cret";
             MemCfg.Net.Mode = Mode.Manual;
             MemCfg.Net.Hosts = new[] { "h1", "h2" };
-            MemCfg.Net.Timeout = TimeSpan.FromSeconds(90);
+            MemCfg.Net.Timeout = TimeSpan.FromSeconds(-90);
 
             var stream = new MemoryStream();
             ConfigManager.Export(typeof(MemCfg), new XmlExporter(stream));
@@ -91,7 +91,7 @@ namespace Torritix.Obviria.Configuration.Tests
             Assert.Equal("none", (string)MemCfg.Secret);
             Assert.Equal(Mode.Manual, (Mode)MemCfg.Net.Mode);
             Assert.Equal(new[] { "h1", "h2" }, (string[])MemCfg.Net.Hosts);
-            Assert.Equal(TimeSpan.FromSeconds(90), (TimeSpan)MemCfg.Net.Timeout);
+            Assert.Equal(TimeSpan.FromSeconds(-90), (TimeSpan)MemCfg.Net.Timeout);
         }
     }
 }

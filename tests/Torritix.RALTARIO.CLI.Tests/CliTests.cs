@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Torritix.Obviria.Configuration;
 using Torritix.Obviria.Configuration.Selector;
 using Torritix.Obviria.FrameworkCore;
@@ -31,6 +32,7 @@ namespace Torritix.RALTARIO.CLI.Tests
         [InlineData("/configure -nope=1", 106)]
         [InlineData("/configure", 106)]
         [InlineData("/configure -scheduledReboot=7", 107)]
+        [InlineData("/configure -scheduleMonthly=0,10:00", 107)]
         [InlineData("/configure -scheduleAuto -scheduleManual", 109)]
         [InlineData("/configure -lockSettings=enable -userConsent=enable", 109)]
         [InlineData("/generateEncryptedPassword -encryptionKey=weak -password=x", 107)]
@@ -53,7 +55,9 @@ namespace Torritix.RALTARIO.CLI.Tests
             Assert.False(Settings.General.CustomProxySettings.UseDefaultProxy);
             Assert.False(Settings.UpdateFilter.UpdateType.IsApplicationSelected);
 
+            File.WriteAllText(Path.Combine(_Service.Directory, "TorritixCommandUpdateSettings.xml"), new string('x', 100000)); // a longer file is replaced
             Assert.Equal(0, _Service.Run(CLI, $"/configure -exportSettings={_Service.Directory}").exitCode);
+            XDocument.Load(Path.Combine(_Service.Directory, "TorritixCommandUpdateSettings.xml"));
             Assert.Equal(0, _Service.Run(CLI, "/configure -restoreDefaults").exitCode);
             Assert.False(Settings.General.UserConsent);
             Assert.Equal(0, _Service.Run(CLI, $"/configure -importSettings={Path.Combine(_Service.Directory, "TorritixCommandUpdateSettings.xml")}").exitCode);
