@@ -3,8 +3,8 @@ using System;
 namespace Torritix.Obviria.Scheduler
 {
     /// <summary>
-    /// Read-only view of a registration; Clone lets the scheduler hand out snapshots that later
-    /// changes do not affect.
+    /// Interface to access the event properties: a read-only view of a registration; Clone lets
+    /// the scheduler hand out snapshots that later changes do not affect.
     /// </summary>
     public interface IScheduledEvent : ICloneable
     {
@@ -25,18 +25,20 @@ namespace Torritix.Obviria.Scheduler
 
         /// <summary>
         /// Identifies exact scheduled time in DateTime
+        /// Meaningful for one-time events; recurring events use TimeOfDay with DayInterval, Day or
+        /// DayOfWeek.
         /// </summary>
         DateTime? ExactTime { get; }
 
         /// <summary>
         /// Retained for EveryNumberOfDays recurring type
         /// </summary>
-        Int32? DayInterval { get; }
+        Int32? DayInterval { get; } // Number of days of recurrence
 
         /// <summary>
         /// Retained for Monthly recurring type
         /// </summary>
-        Int32? Day { get; }
+        Int32? Day { get; } // Is a specific day in a month.
 
         /// <summary>
         /// Retained for Weekly recurring type

@@ -14,7 +14,8 @@ namespace Torritix.Obviria.Scheduler
         event System.EventHandler<SchedulerEventArg> EventExpired;
 
         /// <summary>
-        /// Event changed event handler
+        /// Event changed event handler, raised when registered events change, with no arguments
+        /// describing the change
         /// </summary>
         event System.EventHandler EventChanged;
 
@@ -46,18 +47,21 @@ namespace Torritix.Obviria.Scheduler
         /// <returns></returns>
         IScheduledEvent RegisterOneTimeEvent(String appID, Int32 eventID, DateTime time);
 
+        #region Recurring Events Registration
+
         /// <summary>
         /// Register an event on the calendar for everytime number of days
         /// </summary>
         /// <param name="appID">Identify the owner of the specified event </param>
         /// <param name="eventID">Used in conjunction with appID to further identify a specified event within an application</param>
-        /// <param name="dayInterval">Number of days between occurrence</param>
+        /// <param name="dayInterval">Number of days between occurrence, at the given time of day</param>
         /// <param name="time">Time of occurrence</param>
         /// <returns></returns>
         IScheduledEvent RegisterEveryNumberOfDaysEvent(String appID, Int32 eventID, Int32 dayInterval, TimeSpan time);
 
         /// <summary>
         /// Register an event on the calendar for a specified day
+        /// Day selects a day of the month; the event recurs monthly at the given time of day.
         /// </summary>
         /// <param name="appID">Identify the owner of the specified event </param>
         /// <param name="eventID">Used in conjunction with appID to further identify a specified event within an application</param>
@@ -75,13 +79,14 @@ namespace Torritix.Obviria.Scheduler
         /// <param name="time">Time of occurrence</param>
         /// <returns></returns>
         IScheduledEvent RegisterWeeklyEvent(String appID, Int32 eventID, DayOfWeek dayOfWeek, TimeSpan time);
+        #endregion
 
         /// <summary>
         /// De-register event if an event that matches the parameters given exists
         /// </summary>
         /// <param name="appID">Identify the owner of the specified event </param>
         /// <param name="eventID">Used in conjunction with appID to further identify a specified event within an application</param>
-        /// <returns></returns>
+        /// <returns>whether the event was removed</returns>
         Boolean DeregisterEvent(String appID, Int32 eventID);
 
         /// <summary>

@@ -22,13 +22,14 @@ namespace Torritix.Obviria.Scheduler.Storage
 
         /// <summary>
         /// This handles the data modified event
+        /// Raised when stored data changes, so events can be reloaded.
         /// </summary>
         event System.EventHandler DataModified;
 
         /// <summary>
         /// This define SetFileWatcher method
         /// </summary>
-        /// <returns>success status</returns>
+        /// <returns>success status: whether watching the backing data for changes was set up</returns>
         Boolean SetFileWatcher();
     }
 }
