@@ -1,4 +1,4 @@
-// Stands in for the maker's update plugins, which the update engine (013, PluginManager) loads
+// Stands in for the maker's update plugins, which the update engine (Torritix.Obviria.Update.Operations, PluginManager) loads
 // from the service's plugin folders: this one updates the firmware of a peripheral that only it
 // knows, the Torritix Dock TD22 (device 200122 of the simulated machine, stubs/device). Its
 // manifest (catalog/DockFirmware.xml) comes from the stub catalog server, at the URL of

@@ -1,5 +1,5 @@
 // Stands in for the vendor's inventory collector updater InvColPC_Update.exe, which the update
-// engine (013, InventoryDomain.UpdateInventoryCollector) runs from the collector's folder before a
+// engine (Torritix.Obviria.Update.Operations, InventoryDomain.UpdateInventoryCollector) runs from the collector's folder before a
 // scan: InvColPC_Update.exe [-catalog=<catalog file>] [-proxy=<proxy URL>]. It reads the catalog's
 // InventoryComponent (path, version, hashMD5; see stubs/catalog) and, when that version is newer
 // than the installed InvColPC.exe's, downloads the collector from the catalog's baseLocation,
