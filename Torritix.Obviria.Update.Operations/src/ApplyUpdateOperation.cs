@@ -92,16 +92,16 @@ namespace Torritix.Obviria.Update.Operations
 				LogExtendedParameters(_ExtendedParameters);
 
 				// suppress notifications requested
-				var value1 = ExtendedParameters.GetValidExtendedParameter("SUPPRESS_NOTIFICATION", _ExtendedParameters);
+				var suppressNotificationsValue = ExtendedParameters.GetValidExtendedParameter("SUPPRESS_NOTIFICATION", _ExtendedParameters);
 				// An absent parameter leaves notifications on; a present one must unbox as bool or
 				// the cast throws.
-				suppressNotifications = value1 != null ? (bool)value1 : false;
+				suppressNotifications = suppressNotificationsValue != null ? (bool)suppressNotificationsValue : false;
 
 				// suppress bitlocker requested
-				var value2 = ExtendedParameters.GetValidExtendedParameter("SUSPEND_BITLOCKER", _ExtendedParameters);
+				var suspendBitLockerValue = ExtendedParameters.GetValidExtendedParameter("SUSPEND_BITLOCKER", _ExtendedParameters);
 				// The request can override the BitLocker setting either way; without the parameter
 				// the configured value stands.
-				suspendBitLocker = value2 != null ? (bool)value2 : (bool)Settings.General.SuspendBitLocker;
+				suspendBitLocker = suspendBitLockerValue != null ? (bool)suspendBitLockerValue : (bool)Settings.General.SuspendBitLocker;
 			}
 
 			// Get the prescribed updates for validation.
@@ -168,22 +168,22 @@ namespace Torritix.Obviria.Update.Operations
 			var applicableUpdates =
 				applyResult.UpdateComponentApplyResultList.Where(result => new ApplyResultCodeUnit(result.Code).IsPackageInstalled &&
 																		   !result.UpdateComponent.PluginId.HasValue);
-			foreach (var applyResult1 in applicableUpdates)
+			foreach (var applicableUpdate in applicableUpdates)
 			{
 				// Without a ReleaseId there is no key to remember the update by, so it is skipped
 				// with a warning.
-				if (string.IsNullOrEmpty(applyResult1.UpdateComponent.ReleaseId))
+				if (string.IsNullOrEmpty(applicableUpdate.UpdateComponent.ReleaseId))
 				{
-					_Logger.Warn("Ignored, Remember Installed Updates: ReleaseId for " + applyResult1.UpdateComponent.Name + " in Null or Empty");
+					_Logger.Warn("Ignored, Remember Installed Updates: ReleaseId for " + applicableUpdate.UpdateComponent.Name + " in Null or Empty");
 				}
-				else if (applyResult1.UpdateComponent.ComponentType == ComponentType.Bios)
+				else if (applicableUpdate.UpdateComponent.ComponentType == ComponentType.Bios)
 				{
-					_Logger.Info($"Ignored, Remember Installed Updates: '{applyResult1.UpdateComponent.ReleaseId.ToString()}' for '{applyResult1.UpdateComponent.Name}' skipping for component type BIOS");
+					_Logger.Info($"Ignored, Remember Installed Updates: '{applicableUpdate.UpdateComponent.ReleaseId.ToString()}' for '{applicableUpdate.UpdateComponent.Name}' skipping for component type BIOS");
 				}
 				else
 				{
-					_Logger.Info($"Remember Installed Updates: '{applyResult1.UpdateComponent.ReleaseId.ToString()}' for '{applyResult1.UpdateComponent.Name}'");
-					IgnoreList.RememberInstalledUpdate(applyResult1.UpdateComponent.ReleaseId.ToString(), true, DateTime.Now);
+					_Logger.Info($"Remember Installed Updates: '{applicableUpdate.UpdateComponent.ReleaseId.ToString()}' for '{applicableUpdate.UpdateComponent.Name}'");
+					IgnoreList.RememberInstalledUpdate(applicableUpdate.UpdateComponent.ReleaseId.ToString(), true, DateTime.Now);
 				}
 			}
 
@@ -303,13 +303,13 @@ namespace Torritix.Obviria.Update.Operations
 				// DUP updates that were not selected for install are not counted towards reboot decision, on consumer client
 				if (isClientConsumer && prescribedUpdates.Count > 0)
 				{
-					foreach (var applyResult1 in applyResult.UpdateComponentApplyResultList)
+					foreach (var componentApplyResult in applyResult.UpdateComponentApplyResultList)
 					{
 						// Membership uses the package type's equality, so the scanned list and the
 						// applied components must compare equal for this test to work.
-						if (prescribedUpdates.Contains(applyResult1.UpdateComponent))
+						if (prescribedUpdates.Contains(componentApplyResult.UpdateComponent))
 						{
-							rebootNeeded |= new ApplyResultCodeUnit(applyResult1.Code).IsRebootRequired;
+							rebootNeeded |= new ApplyResultCodeUnit(componentApplyResult.Code).IsRebootRequired;
 
 							// Mark updates were applied
 							updatesApplied = true;
