@@ -362,9 +362,9 @@ namespace Torritix.Obviria.Update.Operations
 
                         foreach (var currentUpdatePackage in selfUpdatesToInstall)
                         {
-                            var message1 = $"Installing '{currentUpdatePackage.Name}' self-update package'";
-                            _Logger.Info(message1);
-                            _Logger.ActivityNormal(ApplicationName, message1);
+                            var installingMessage = $"Installing '{currentUpdatePackage.Name}' self-update package'";
+                            _Logger.Info(installingMessage);
+                            _Logger.ActivityNormal(ApplicationName, installingMessage);
 
                             // The release id is persisted before installing. If the process ends
                             // mid-install, the next run treats that package as installed and does
@@ -418,9 +418,9 @@ namespace Torritix.Obviria.Update.Operations
                     #region Generate apply result for self-updates
                     foreach (var item in selfUpdates)
                     {
-                        var message1 = $"Pending self-update installation '{item.Name}', will get installed in sometime";
-                        _Logger.Info(message1);
-                        _Logger.ActivityNormal(ApplicationName, message1);
+                        var pendingMessage = $"Pending self-update installation '{item.Name}', will get installed in sometime";
+                        _Logger.Info(pendingMessage);
+                        _Logger.ActivityNormal(ApplicationName, pendingMessage);
 
                         // This code is used so that the client continues and does not show the
                         // deferred self-update as a failure.
