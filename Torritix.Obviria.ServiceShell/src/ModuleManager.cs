@@ -214,12 +214,12 @@ namespace Torritix.Obviria.ServiceShell
                     Guid moduleGuid = containerInfo.Container.ModuleGuid;
                     string moduleName = containerInfo.Container.ModuleName;
 
-                    int count2;
+                    int remainingCount;
                     if (count > 0)
                     {
                         do
                         {
-                            count2 = containerInfo.Container.Release(unregisterReason);
+                            remainingCount = containerInfo.Container.Release(unregisterReason);
                         }
                         while(--count > 0);
                     }
@@ -227,11 +227,11 @@ namespace Torritix.Obviria.ServiceShell
                     {
                         do
                         {
-                            count2 = containerInfo.Container.Release(unregisterReason);
+                            remainingCount = containerInfo.Container.Release(unregisterReason);
                         }
-                        while(count2 > 0);
+                        while(remainingCount > 0);
                     }
-                    if (count2 == 0)
+                    if (remainingCount == 0)
                     {
                         this._PathNameToContainerInfoMap.Remove(assemblyPathName);
                         this._TokenToPathNameMap.Remove(token);
