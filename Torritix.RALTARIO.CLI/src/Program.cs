@@ -544,9 +544,9 @@ namespace Torritix.RALTARIO.CLI
             CommandInfo cmd = commandsList[0];
             // This lowercases the command without its leading switch character, so the case labels
             // below are matched without regard to case.
-            string cmd0 = cmd.Command.Substring(1).ToLowerInvariant();
-            CliLog.LogDebug(string.Format("Started executing the command '{0}'.", cmd0));
-            switch (cmd0)
+            string commandName = cmd.Command.Substring(1).ToLowerInvariant();
+            CliLog.LogDebug(string.Format("Started executing the command '{0}'.", commandName));
+            switch (commandName)
             {
                 case "scan":
                     CliLog.LogDebug("Scan Updates command execution started");
