@@ -412,55 +412,55 @@ namespace Torritix.Obviria.Configuration.Storage
                         // left to the registry helper.
                         propValue = value;
                         break;
-                    case float value1:
+                    case float typedValue:
                         registryValueKind = LocalRegistryValueKind.DWord;
                         // Stores the float's raw bits, which DoTryGetValue reverses with
                         // BitConverter.ToSingle.
-                        propValue = BitConverter.ToInt32(BitConverter.GetBytes(value1), 0);
+                        propValue = BitConverter.ToInt32(BitConverter.GetBytes(typedValue), 0);
                         break;
-                    case uint value1:
+                    case uint typedValue:
                         registryValueKind = LocalRegistryValueKind.DWord;
                         // Unchecked conversion, so uint.MaxValue is stored as -1 and restored on
                         // read.
-                        propValue = (int) value1;
+                        propValue = (int) typedValue;
                         break;
                     case long _:
                         registryValueKind = LocalRegistryValueKind.QWord;
                         propValue = value;
                         break;
-                    case ulong value1:
+                    case ulong typedValue:
                         registryValueKind = LocalRegistryValueKind.QWord;
-                        propValue = (long) value1;
+                        propValue = (long) typedValue;
                         break;
-                    case double value1:
+                    case double typedValue:
                         registryValueKind = LocalRegistryValueKind.QWord;
-                        propValue = BitConverter.ToInt64(BitConverter.GetBytes(value1), 0);
+                        propValue = BitConverter.ToInt64(BitConverter.GetBytes(typedValue), 0);
                         break;
-                    case IntPtr value1:
+                    case IntPtr typedValue:
                         switch (IntPtr.Size)
                         {
                             case 4:
                                 registryValueKind = LocalRegistryValueKind.DWord;
-                                propValue = value1.ToInt32();
+                                propValue = typedValue.ToInt32();
                                 break;
                             case 8:
                                 registryValueKind = LocalRegistryValueKind.QWord;
-                                propValue = value1.ToInt64();
+                                propValue = typedValue.ToInt64();
                                 break;
                             default:
                                 throw new InvalidOperationException(string.Format("Unexpected IntPtr.Size of {0}", IntPtr.Size));
                         }
                         break;
-                    case UIntPtr value1:
+                    case UIntPtr typedValue:
                         switch (UIntPtr.Size)
                         {
                             case 4:
                                 registryValueKind = LocalRegistryValueKind.DWord;
-                                propValue = (int) value1.ToUInt32();
+                                propValue = (int) typedValue.ToUInt32();
                                 break;
                             case 8:
                                 registryValueKind = LocalRegistryValueKind.QWord;
-                                propValue = (long) value1.ToUInt64();
+                                propValue = (long) typedValue.ToUInt64();
                                 break;
                             default:
                                 throw new InvalidOperationException(string.Format("Unexpected UIntPtr.Size of {0}", UIntPtr.Size));
