@@ -54,13 +54,10 @@ namespace Torritix.Obviria.UpdateTelemetry.Proxy.MessageClient
             var original_ExceptionMethodInfo = typeof(QueueMessageClient).GetMethod(nameof(Original_Exception), BindingFlags.NonPublic | BindingFlags.Instance);
             var newEventArgsConstructorInfo = typeof(Torritix.Obviria.UpdateTelemetry.Proxy.MessageClient.Exceptions.ExceptionReachedEventArgs).GetConstructor(new Type[] { typeof(object) });
 
-            var p0 = Expression.Parameter(typeof(object), "sender");
-            var p1 = Expression.Parameter(typeof(Torritix.Obviria.UpdateTelemetry.Proxy.MessageClient.Exceptions.ExceptionReachedEventArgs), "e");
-            var p2 = Expression.Parameter(exceptionReachedEventArgsType, "sourcee");
+            var sender = Expression.Parameter(typeof(object), "sender");
+            var sourceEventArgs = Expression.Parameter(exceptionReachedEventArgsType, "sourcee");
 
-            // The lambda takes sender and the wrapped args only; the "e" parameter declared above
-            // is unused.
-            _OriginalExceptionDelegate = Expression.Lambda(exceptionEventHandlerType, Expression.Call(Expression.Constant(this), original_ExceptionMethodInfo, p0, Expression.New(newEventArgsConstructorInfo, p2)), p0, p2).Compile();
+            _OriginalExceptionDelegate = Expression.Lambda(exceptionEventHandlerType, Expression.Call(Expression.Constant(this), original_ExceptionMethodInfo, sender, Expression.New(newEventArgsConstructorInfo, sourceEventArgs)), sender, sourceEventArgs).Compile();
 
             _Original = original;
         }
