@@ -34,12 +34,12 @@ namespace Torritix.Obviria.Update.Operations.Tests
 
         /// <summary>
         /// DPInst is not there: its run ends with -1, which counts as a failed pass with nothing
-        /// installed; pnputil (the stand-in beside the service) installs the driver.
+        /// installed; pnputil (the stand-in, from its build folder) installs the driver.
         /// </summary>
         [Fact]
         public void WithoutDPInstPnputilInstallsAndTheFailedRunCountsAsFailed()
         {
-            ServiceCfg.InstallPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Torritix.Obviria.ServiceShell"));
+            ServiceCfg.InstallPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "pnputil"));
             Library("Voyager 14 7440", ("VIDEO", false), ("CHIPSET", true));
             var installer = new DriverLibraryInstaller(_Directory, null);
             Assert.True(installer.Validate(out _));
