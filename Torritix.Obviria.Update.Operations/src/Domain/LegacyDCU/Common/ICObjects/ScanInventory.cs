@@ -749,8 +749,7 @@ namespace Torritix.Obviria.Update.Operations.Domain.LegacyDCU.Common.ICObjects
 
         /// <summary>
         /// This loads the _systemDevices cache when it is empty. A matching componentID wins;
-        /// otherwise vendor and device ids are
-        /// required.
+        /// otherwise vendor and device ids are required.
         /// </summary>
         public InvColDevice GetDevice(string deviceID, string subDeviceID, string subVendorID, string vendorID, string componentID)
         {
