@@ -2104,9 +2104,8 @@ namespace Torritix.RALTARIO.ViewModels.Base
                 mvm.SystemInventoryChanged(this);
             }
 
-            // Only the marker value, in any case, goes through the library lookup. The marker goes
-            // through DetermineSystemDriverLibrary first, and a user-specified path goes straight
-            // to download.
+            // The marker value, in any case, goes through the library lookup
+            // (DetermineSystemDriverLibrary) first; a user-specified path goes straight to download.
             if (Settings.AdvancedDriverRestore.CabPath.ToString().Equals("$TORRITIX$",
                     StringComparison.InvariantCultureIgnoreCase))
             {
