@@ -34,5 +34,15 @@ namespace Torritix.Obviria.FrameworkCore
             }
             return Convert.ChangeType(value, conversionType, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// A TimeSpan as the settings are stored and exported, which TimeSpan.Parse reads back: days,
+        /// then hh:mm:ss with seven fractional digits, led by a minus when negative, for example
+        /// -1.02:03:04.5000000.
+        /// </summary>
+        public static string ToText(TimeSpan span)
+        {
+            return (span < TimeSpan.Zero ? "-" : "") + span.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
+        }
     }
 }

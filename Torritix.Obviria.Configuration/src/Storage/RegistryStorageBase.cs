@@ -369,7 +369,7 @@ namespace Torritix.Obviria.Configuration.Storage
                             case TimeSpan span:
                                 // A TimeSpan of 1 day 2 h 3 min 4 s gives "1.02:03:04.0000000".
                                 // Negative spans get a leading minus sign.
-                                trgValue[i] = (span < TimeSpan.Zero ? "-" : "") + span.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
+                                trgValue[i] = ConvertEx.ToText(span);
                                 break;
                             case null:
                                 trgValue[i] = NULL_VALUE;
@@ -476,7 +476,7 @@ namespace Torritix.Obviria.Configuration.Storage
                         break;
                     case TimeSpan timeSpan:
                         registryValueKind = LocalRegistryValueKind.String;
-                        propValue = (timeSpan < TimeSpan.Zero ? "-" : "") + timeSpan.ToString("d\\.hh\\:mm\\:ss\\.fffffff");
+                        propValue = ConvertEx.ToText(timeSpan);
                         break;
                     // Enums are written by name. Combined flags are written in comma-joined form
                     // such as "A, B".

@@ -271,7 +271,7 @@ namespace Torritix.Obviria.Configuration.Storage
                 {
                     // A fixed day-and-time layout with seven fraction digits keeps the full tick
                     // precision for TimeSpan.Parse on the way back.
-                    return new XElement("Value", ((TimeSpan)value).ToString((((TimeSpan)value) < TimeSpan.Zero ? "\\-" : "") + "d\\.hh\\:mm\\:ss\\.fffffff"));
+                    return new XElement("Value", ConvertEx.ToText((TimeSpan)value));
                 }
 
                 if (value is IntPtr)

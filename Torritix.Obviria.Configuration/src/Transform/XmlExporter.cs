@@ -97,7 +97,7 @@ namespace Torritix.Obviria.Configuration.Transform
                     _Writer.WriteStartElement("TimeSpanValue");
                     // A fixed day-prefixed format with seven fractional digits, for example
                     // 1.02:03:04.5000000.
-                    _Writer.WriteValue(timeSpan.ToString(timeSpan < TimeSpan.Zero ? @"\-d\.hh\:mm\:ss\.fffffff" : @"d\.hh\:mm\:ss\.fffffff"));
+                    _Writer.WriteValue(FrameworkCore.ConvertEx.ToText(timeSpan));
                     _Writer.WriteEndElement();
                     break;
                 case char chr:
