@@ -33,18 +33,20 @@ namespace Torritix.Obviria.ScheduledOperations
     }
 
     /// <summary>
-    /// Runs the scheduler (Torritix.Obviria.Scheduler) on the service's store and does what each expired event was
-    /// registered for, through the update module as the command line does.
+    /// Runs the scheduler (Torritix.Obviria.Scheduler) on the service's store and does what each
+    /// expired event was registered for, through the update module as the command line does.
     /// </summary>
     public sealed class ScheduledOperationsService : IContinual
     {
         /// <summary>
-        /// The clients' scheduled update event (Torritix.RALTARIO.CLI UpdateConfigureSettings, Torritix.RALTARIO SettingsViewModelBase).
+        /// The clients' scheduled update event (Torritix.RALTARIO.CLI UpdateConfigureSettings,
+        /// Torritix.RALTARIO SettingsViewModelBase).
         /// </summary>
         private const int SCHEDULED_UPDATES_EVENT_ID = 1;
 
         /// <summary>
-        /// The service's own one-time events (Torritix.Obviria.Update.Operations ScheduledOperationType).
+        /// The service's own one-time events (Torritix.Obviria.Update.Operations
+        /// ScheduledOperationType).
         /// </summary>
         private const int REBOOT_EVENT_ID = 100;
         private const int INSTALL_UPDATES_EVENT_ID = 101;
@@ -158,8 +160,8 @@ namespace Torritix.Obviria.ScheduledOperations
         }
 
         /// <summary>
-        /// Applies the packages that Torritix.Obviria.Update.Operations keeps waiting (PersistentPendingInstallUpdate) for the
-        /// application that left them.
+        /// Applies the packages that Torritix.Obviria.Update.Operations keeps waiting
+        /// (PersistentPendingInstallUpdate) for the application that left them.
         /// </summary>
         private static void InstallPendingUpdates(ApplicationInfo applicationInfo)
         {

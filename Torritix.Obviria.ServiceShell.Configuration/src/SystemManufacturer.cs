@@ -10,8 +10,8 @@ namespace Torritix.Obviria.ServiceShell.Configuration
     {
         /// <summary>
         /// The machine's maker as the service reads it (Win32_ComputerSystem.Manufacturer), mapped
-        /// as Torritix.GUI.Core's ComputerSystem.MapManufacturer does: Torritix, then Cyberel, when the maker's
-        /// text contains the name, ignoring case; else Unknown.
+        /// as Torritix.GUI.Core's ComputerSystem.MapManufacturer does: Torritix, then Cyberel, when
+        /// the maker's text contains the name, ignoring case; else Unknown.
         /// </summary>
         public static Manufacturer GetSystemManufacturerViaService()
         {

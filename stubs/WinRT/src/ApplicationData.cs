@@ -1,5 +1,6 @@
 // Stands in for the Windows Runtime's Windows.Storage.ApplicationData (Windows.winmd), whose local
-// folder the GUI (Torritix.RALTARIO, App.cs) keeps its data in: here the user's local application data folder.
+// folder the GUI (Torritix.RALTARIO, App.cs) keeps its data in: here the user's local application
+// data folder.
 using System;
 
 namespace Windows.Storage

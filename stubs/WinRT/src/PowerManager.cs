@@ -1,6 +1,6 @@
 // Stands in for the Windows Runtime's Windows.System.Power.PowerManager (Windows.winmd), which the
-// GUI (Torritix.RALTARIO, UpdateViewModelBase) asks whether the power adapter is connected: here Windows Forms'
-// power status and the system's power mode events.
+// GUI (Torritix.RALTARIO, UpdateViewModelBase) asks whether the power adapter is connected: here
+// Windows Forms' power status and the system's power mode events.
 using System;
 using Microsoft.Win32;
 

@@ -1,8 +1,9 @@
-// Stands in for the maker's update plugins, which the update engine (Torritix.Obviria.Update.Operations, PluginManager) loads
-// from the service's plugin folders: this one updates the firmware of a peripheral that only it
-// knows, the Torritix Dock TD22 (device 200122 of the simulated machine, stubs/device). Its
-// manifest (catalog/DockFirmware.xml) comes from the stub catalog server, at the URL of
-// TORRITIX_DOCK_MANIFEST, else http://127.0.0.1:8480/catalog/plugin/DockFirmware.xml. See README.md.
+// Stands in for the maker's update plugins, which the update engine
+// (Torritix.Obviria.Update.Operations, PluginManager) loads from the service's plugin folders: this
+// one updates the firmware of a peripheral that only it knows, the Torritix Dock TD22 (device
+// 200122 of the simulated machine, stubs/device). Its manifest (catalog/DockFirmware.xml) comes
+// from the stub catalog server, at the URL of TORRITIX_DOCK_MANIFEST, else
+// http://127.0.0.1:8480/catalog/plugin/DockFirmware.xml. See README.md.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,10 +1,10 @@
 // Stands in for the vendor's inventory collector updater InvColPC_Update.exe, which the update
-// engine (Torritix.Obviria.Update.Operations, InventoryDomain.UpdateInventoryCollector) runs from the collector's folder before a
-// scan: InvColPC_Update.exe [-catalog=<catalog file>] [-proxy=<proxy URL>]. It reads the catalog's
-// InventoryComponent (path, version, hashMD5; see stubs/catalog) and, when that version is newer
-// than the installed InvColPC.exe's, downloads the collector from the catalog's baseLocation,
-// checks its MD5 hash and puts it in place. Exit code 0 when the collector is current, 1 otherwise
-// (the reason on standard error).
+// engine (Torritix.Obviria.Update.Operations, InventoryDomain.UpdateInventoryCollector) runs from
+// the collector's folder before a scan: InvColPC_Update.exe [-catalog=<catalog file>]
+// [-proxy=<proxy URL>]. It reads the catalog's InventoryComponent (path, version, hashMD5; see
+// stubs/catalog) and, when that version is newer than the installed InvColPC.exe's, downloads the
+// collector from the catalog's baseLocation, checks its MD5 hash and puts it in place. Exit code 0
+// when the collector is current, 1 otherwise (the reason on standard error).
 using System;
 using System.IO;
 using System.Linq;
