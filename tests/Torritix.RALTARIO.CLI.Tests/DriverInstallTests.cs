@@ -23,7 +23,9 @@ namespace Torritix.RALTARIO.CLI.Tests
         [Fact]
         public void TheLibraryOfTheModelInstallsItsDrivers()
         {
-            var (exitCode, output) = _Service.Run(CLI, $"/driverInstall -driverLibraryLocation={Path.Combine(ServiceFixture.BinDirectory, "driverlibrary", "DriverLibrary_7440.cab")}");
+            // A path relative to the program's working folder, the fixture's.
+            File.Copy(Path.Combine(ServiceFixture.BinDirectory, "driverlibrary", "DriverLibrary_7440.cab"), Path.Combine(_Service.Directory, "DriverLibrary_7440.cab"), true);
+            var (exitCode, output) = _Service.Run(CLI, "/driverInstall -driverLibraryLocation=DriverLibrary_7440.cab");
             Assert.True(exitCode == 0, output);
             Assert.Contains("4 of 4 successfully installed.", output);
             XElement devices = XDocument.Load(_Service.MachineFile).Root.Element("Devices");

@@ -115,9 +115,7 @@ namespace Torritix.RALTARIO.CLI.Operations
                     {
                         try
                         {
-                            // Builds the Uri from the raw option text, not from validFile, so
-                            // whatever the validator normalized is not used here.
-                            driverLibraryPath = new Uri(optionValue);
+                            driverLibraryPath = new Uri(validFile);
                         }
                         catch (Exception ex)
                         {
