@@ -255,18 +255,21 @@ namespace Torritix.Obviria.Scheduler.Storage
 
                 XmlSerializer serializer = new XmlSerializer(typeof(TorritixSchedulerXml));
 
-                // Empty the file so we don't leave remnants of the old data
-                if (File.Exists(_filePath))
-                {
-                    // Truncates first because OpenOrCreate does not shorten the file, and a
-                    // shorter document would leave old bytes at its end.
-                    File.WriteAllText(_filePath, String.Empty);
-                }
-
-                // FileShare.None keeps other processes from reading a partly written document.
-                using (FileStream writerOled = new FileStream(_filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                // The whole document is written beside the store and then takes its place, so a
+                // failed serialization or write (a full disk) leaves the stored events as they were.
+                String tempPath = _filePath + ".tmp";
+                using (FileStream writerOled = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     serializer.Serialize(writerOled, data);
+                }
+
+                if (File.Exists(_filePath))
+                {
+                    File.Replace(tempPath, _filePath, null);
+                }
+                else
+                {
+                    File.Move(tempPath, _filePath);
                 }
                 _Logger.Debug(String.Format("Saved in {0}", _filePath));
             }
@@ -295,12 +298,12 @@ namespace Torritix.Obviria.Scheduler.Storage
         {
             _fileWatcher = new FileSystemWatcher();
             _fileWatcher.Path = Path.GetDirectoryName(_filePath);
-            // Only write times are watched, so the Created and Deleted handlers may not be raised
-            // for every such change.
-            _fileWatcher.NotifyFilter = NotifyFilters.LastWrite; 
+            // Names are watched as well as write times: Save renames a new document onto the file.
+            _fileWatcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName;
             _fileWatcher.Changed += new FileSystemEventHandler(OnChanged);
             _fileWatcher.Created += new FileSystemEventHandler(OnChanged);
             _fileWatcher.Deleted += new FileSystemEventHandler(OnChanged);
+            _fileWatcher.Renamed += new RenamedEventHandler(OnChanged);
             _fileWatcher.EnableRaisingEvents = true;
 
             return true;
