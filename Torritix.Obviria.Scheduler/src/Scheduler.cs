@@ -289,10 +289,8 @@ namespace Torritix.Obviria.Scheduler
             {
                 lock (_eventsLock)
                 {
-                    // Matches on eventID alone; appID is only checked for being non-empty and is
-                    // not part of the match.
                     var existingRegistration = (from o in _scheduledEvents
-                                                where o.EventID == eventID
+                                                where o.AppID.Equals(appID) && o.EventID == eventID
                                                 select o).FirstOrDefault();
 
                     if (existingRegistration != null)
@@ -520,20 +518,6 @@ namespace Torritix.Obviria.Scheduler
             // Restores the 60 s period after the 1 s ticks set up in Start.
             _timer.Interval = TIMER_INTERVAL;
 
-            lock (_eventsLock)
-            {
-                // Clone a copy of the scheduled events so the timer processing can be performed on a "thread-safe" schedule
-                List<IScheduledEvent> clonedEvents = new List<IScheduledEvent>(_scheduledEvents.Count );
-                foreach (var evt in _scheduledEvents)
-                {
-                    clonedEvents.Add( evt.Clone() as IScheduledEvent );
-                }
-
-                // ThreadLocal gives each pool thread that runs a tick its own snapshot, so
-                // overlapping ticks do not overwrite each other's list.
-                _threadSafeEventList.Value = clonedEvents;
-            }
-
             // We need to ensue the additional scheduler event processing called via the SchedulerTimerFired event is completed 
             // before it is invoked again which could happen if the process takes longer than 60 seconds (which can occur when several
             // scheduled events expire in a brief time interval)
@@ -548,6 +532,21 @@ namespace Torritix.Obviria.Scheduler
                 {
                     _Logger.Debug(String.Format("Scheduling timer triggered at {0} was skipped because there was still a timer event processing", timerEventArg.SignalTime));
                     return;
+                }
+
+                lock (_eventsLock)
+                {
+                    // Clone a copy of the scheduled events so the timer processing can be performed on a "thread-safe" schedule
+                    List<IScheduledEvent> clonedEvents = new List<IScheduledEvent>(_scheduledEvents.Count );
+                    foreach (var evt in _scheduledEvents)
+                    {
+                        clonedEvents.Add( evt.Clone() as IScheduledEvent );
+                    }
+
+                    // ThreadLocal gives each pool thread that runs a tick its own snapshot, taken once
+                    // the previous tick's processing has ended, so it holds the triggers that tick
+                    // recorded.
+                    _threadSafeEventList.Value = clonedEvents;
                 }
 
                 // See if any consumers want to handle the scheduling timer event processing

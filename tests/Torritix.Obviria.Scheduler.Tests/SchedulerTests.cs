@@ -40,6 +40,7 @@ namespace Torritix.Obviria.Scheduler.Tests
             _Scheduler.RegisterWeeklyEvent("App", 3, DayOfWeek.Friday, Ten);
             _Scheduler.RegisterMonthlyEvent("Other", 3, 15, Ten); // same eventID: replaces event 3
             _Scheduler.DeregisterEvent("App", 2);
+            Assert.False(_Scheduler.DeregisterEvent("App", 3)); // event 3 is Other's now
 
             using (var loaded = Scheduler.GetScheduler(_Path))
             {
@@ -82,13 +83,19 @@ namespace Torritix.Obviria.Scheduler.Tests
             Created(_Scheduler.RegisterWeeklyEvent("App", 2, now.AddDays(-1).DayOfWeek, Ten), now.AddDays(-2));
             Created(_Scheduler.RegisterWeeklyEvent("App", 3, now.AddDays(1).DayOfWeek, Ten), now.AddDays(-2));
 
+            // Event 1's run outlasts the 60 s to the next tick, which waits for the first tick's
+            // processing to end and must not fire event 2 again.
             var expired = new System.Collections.Concurrent.ConcurrentBag<int>();
-            _Scheduler.EventExpired += (sender, e) => expired.Add(e.ScheduledEvent.EventID);
+            _Scheduler.EventExpired += (sender, e) =>
+            {
+                expired.Add(e.ScheduledEvent.EventID);
+                if (e.ScheduledEvent.EventID == 1) Thread.Sleep(61500);
+            };
             Assert.True(_Scheduler.Start());
 
             // The first tick comes about one second after Start.
-            for (var i = 0; i < 100 && expired.Count < 2; i++) Thread.Sleep(100);
-            Thread.Sleep(200);
+            SpinWait.SpinUntil(() => expired.Count >= 2, 75000);
+            Thread.Sleep(2000);
 
             Assert.Equal(new[] { 1, 2 }, expired.OrderBy(id => id));
             Assert.NotNull(_Scheduler.GetEvents("App").Single(e => e.EventID == 2).LastTriggeredTime);
