@@ -58,8 +58,6 @@ namespace Torritix.GUI.Core.Extensions
         {
             try
             {
-                // The exit codes chosen below do not all follow the result names, so callers
-                // reading the process exit code must go by this mapping.
                 switch (startupResult)
                 {
                     case StartupResult.CCTKReboot:
@@ -73,10 +71,8 @@ namespace Torritix.GUI.Core.Extensions
                         break;
 
                     case StartupResult.InvalidSystem:
-                        // InvalidSystem shows the "localAppAlreadyRunning" text and exits with the
-                        // AlreadyRunning code.
-                        ShowWindowAlert("localAppAlreadyRunning", application);
-                        application.Shutdown((int)AppHandler.ExitCode.AlreadyRunning);
+                        ShowWindowAlert("localInvalidSystemManufacturer", application);
+                        application.Shutdown((int)AppHandler.ExitCode.InvalidSystem);
                         break;
 
                     case StartupResult.Success:
