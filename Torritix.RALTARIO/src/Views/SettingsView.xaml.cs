@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 using Torritix.Clarity.Controls;
 using Torritix.GUI.Core.Constants;
@@ -8,7 +9,7 @@ namespace Torritix.RALTARIO.Views
 {
     /// <summary>
     /// The settings dialog (SettingsViewModel). OK and Cancel both run SaveOrCancelUserChangesCommand,
-    /// which tells them apart by the mouse being over <c>ok</c>.
+    /// which tells them apart by IsOkClicked.
     /// </summary>
     public partial class SettingsView : Torritix_Window
     {
@@ -21,6 +22,17 @@ namespace Torritix.RALTARIO.Views
         {
             InitializeComponent();
             Owner = App.Current.MainWindow;
+        }
+
+        /// <summary>
+        /// Whether OK, not Cancel, ran SaveOrCancelUserChangesCommand last, however it was pressed
+        /// (mouse, Enter, Escape, Space or access key): a button raises Click before its command.
+        /// </summary>
+        public bool IsOkClicked { get; private set; }
+
+        private void OkOrCancel_Click(object sender, RoutedEventArgs e)
+        {
+            IsOkClicked = sender == ok;
         }
 
         private sealed class SettingsTabToIndexConverter : IValueConverter

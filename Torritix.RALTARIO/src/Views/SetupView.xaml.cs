@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using Torritix.App.Core.Configuration;
 using Torritix.Clarity.Controls;
 
@@ -20,6 +21,17 @@ namespace Torritix.RALTARIO.Views
         private void SetupView_Closed(object sender, EventArgs e)
         {
             DCUCfg.ShowSetupPopup = false;
+        }
+
+        /// <summary>
+        /// Whether OK, not Cancel, ran SaveOrCancelUserChangesCommand last, however it was pressed
+        /// (mouse, Enter, Escape, Space or access key): a button raises Click before its command.
+        /// </summary>
+        public bool IsOkClicked { get; private set; }
+
+        private void OkOrCancel_Click(object sender, RoutedEventArgs e)
+        {
+            IsOkClicked = sender == ok;
         }
     }
 }

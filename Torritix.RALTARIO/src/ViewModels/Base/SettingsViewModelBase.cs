@@ -273,10 +273,9 @@ namespace Torritix.RALTARIO.ViewModels.Base
                 // Checking Sub tabs
                 if (dialog is SettingsView)
                 {
-                    // Save and Cancel share one command. A click counts as OK only when the mouse
-                    // is over the OK button at that moment. Closing any other way counts as
-                    // cancel, which skips validation and rolls the values back.
-                    _isOk = (dialog as SettingsView).ok.IsMouseOver;
+                    // Save and Cancel share one command; the view records which of them ran it.
+                    // Cancel skips validation and rolls the values back.
+                    _isOk = (dialog as SettingsView).IsOkClicked;
 
                     if (_isOk)
                     {
@@ -313,7 +312,7 @@ namespace Torritix.RALTARIO.ViewModels.Base
                 }
                 else if (dialog is SetupView)
                 {
-                    _isOk = (dialog as SetupView).ok.IsMouseOver;
+                    _isOk = (dialog as SetupView).IsOkClicked;
 
                     // The Schedule settings are always saved from the setup view
                     _dirtySettingsList.Add(App.Current.ViewModelLocator.ScheduleTabViewModel as ViewModel);
