@@ -188,7 +188,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
             using (CancellationTokenSource tokenSource = new CancellationTokenSource())
             {
                 //Create Progress handler to monitor operation progress
-                Progress<OperationProgress> progress = new Progress<OperationProgress>();
+                SynchronousProgress<OperationProgress> progress = new SynchronousProgress<OperationProgress>();
 
                 try
                 {
@@ -415,7 +415,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
                 using (CancellationTokenSource tokenSource = new CancellationTokenSource())
                 {
                     //Create Progress handler to monitor operation progress
-                    Progress<OperationProgress> progress = new Progress<OperationProgress>();
+                    SynchronousProgress<OperationProgress> progress = new SynchronousProgress<OperationProgress>();
 
                     //Initialize variables
                     ProgressMinimum = 0;
@@ -865,7 +865,7 @@ namespace Torritix.RALTARIO.ViewModels.Concrete
             {
                 DriverRestoreApplyResult driverRestoreResult = null;
                 //Create Progress handler to monitor operation progress
-                Progress<OperationProgress> progress = new Progress<OperationProgress>();
+                SynchronousProgress<OperationProgress> progress = new SynchronousProgress<OperationProgress>();
                 // Both values stay null unless GetProxyAndADRSettings fills them. Null means the
                 // service uses its defaults.
                 ProxyInfo proxyCredential = null;
